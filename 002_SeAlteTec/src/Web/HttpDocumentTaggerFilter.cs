@@ -1,0 +1,119 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Web;
+
+namespace Se.AlteTec.Web
+{
+	/// <summary>
+	/// Output filter that buffers the response and writes a text at the
+	/// configured position of the HTML document when it is flushed.
+	/// </summary>
+	public class HttpDocumentTaggerFilter : HttpOutputFilter
+	{
+
+		private StreamWriter s_stream;
+		
+		//server object for execution of taghandlers
+		private HttpServerUtility server;
+		//contains htmloutput
+		private StringBuilder str = new StringBuilder();
+		private Encoding encoding = new System.Text.UTF8Encoding();
+
+		private HtmlDocumentPosition TagPosition;
+		private string TagText = null;
+		
+		#region Contructors
+
+		/// <summary>
+		/// Filter Constructor
+		/// </summary>
+		/// <param name="baseStream"></param>
+		/// <param name="encoding"></param>
+		/// <param name="server"></param>
+		/// <param name="text"></param>
+		/// <param name="position"></param>
+		public HttpDocumentTaggerFilter(Stream baseStream,Encoding encoding,HttpServerUtility server, string text, HtmlDocumentPosition position):base(baseStream)
+		{
+			this.encoding = encoding;
+			this.server=server;
+			s_stream = new StreamWriter(baseStream, encoding);
+			this.TagPosition = position;
+			this.TagText = text;
+		}
+
+		#endregion
+
+		#region Methods
+
+		/// <summary>
+		/// All requests to write are sent here and added to the string builder.
+		/// </summary>
+		/// <param name="buffer"></param>
+		/// <param name="offset"></param>
+		/// <param name="count"></param>
+		public override  void Write(byte[] buffer, int offset, int count)
+		{
+			String s=encoding.GetString(buffer, offset, count);
+			str.Append(s);
+		}
+
+		/// <summary>
+		/// Called at the end to close the filter
+		/// </summary>
+		public override void Close() 
+		{
+			Flush();
+			s_stream.Close();
+		}
+
+		/// <summary>
+		/// Called to flush the filter.
+		/// All HTML output will be sent from here to the client.
+		/// </summary>
+		public override void Flush() 
+		{
+			ParseData();
+			s_stream.Flush();
+		}
+
+		/// <summary>
+		/// Writes the buffered output with the tag text inserted at its position
+		/// and empties the buffer.
+		/// </summary>
+		private void ParseData()
+		{
+			string str = this.str.ToString();
+
+			int tagLocation;
+
+			switch(TagPosition)
+			{
+				case HtmlDocumentPosition.BeforeBodyEnd:
+					tagLocation = str.ToLower().LastIndexOf("</body>");
+					if (tagLocation >= 0)
+					{
+						if (tagLocation > 0)
+						{
+							s_stream.Write(str.Substring(0,tagLocation));
+						}
+						s_stream.Write(TagText);
+						if(tagLocation < str.Length)
+						{
+							s_stream.Write(str.Substring(tagLocation));
+						}
+					}
+					else
+					{
+						s_stream.Write(str); //faulttollerance, no body end tag found, no tag.
+					}
+					break;
+				default :
+					this.s_stream.Write(str);
+					break;
+			}
+			this.str.Remove(0, this.str.Length);
+		}
+		#endregion
+	}
+}

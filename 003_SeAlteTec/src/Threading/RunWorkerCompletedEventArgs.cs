@@ -1,0 +1,17 @@
+namespace Se.AlteTec.Threading
+{
+	/// <summary>
+	/// Summary description for RunWorkerCompletedEventArgs.
+	/// </summary>
+	public class RunWorkerCompletedEventArgs : DoWorkEventArgs
+	{
+		/// <summary>
+		/// Copies Cancel and Result as the DoWork handler left them.
+		/// </summary>
+		public RunWorkerCompletedEventArgs(DoWorkEventArgs args)
+		{
+			Cancel = args.Cancel;
+			Result = args.Result;
+		}
+	}
+}
