@@ -397,6 +397,11 @@ namespace Se.AlteTec {
 			}
 		}
 
+		private static int IndexOf(string sourceString, string pattern, out string matchValue, bool useRegex)
+		{
+			return IndexOf(sourceString, pattern, 0, out matchValue, useRegex);
+		}
+
 		private static int IndexOf(string sourceString, string pattern, int startIndex, out string matchValue, bool useRegex)
 		{
 			return IndexOf(sourceString, pattern, startIndex, -1, out matchValue, useRegex);

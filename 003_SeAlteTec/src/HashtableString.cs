@@ -5,12 +5,6 @@ using System.Collections;
 namespace Se.AlteTec
 {
 	/// <summary>
-	/// Defines a delegate that points to a method
-	/// decoding or encoding a specific string for query or post purposes
-	/// </summary>
-	public delegate string CoderDelegate(string input);
-
-	/// <summary>
 	/// Class HashtableString
 	/// extends a {System.Collection.Hashtable} making it possible to store String, String key,value
 	/// pairs in a more simple manner and provide default return values when elements
