@@ -772,6 +772,7 @@ namespace Installation
 			// Installation
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
+			this.AutoScale = false; // the base size (5, 13) is the Windows font's; Mono's font would scale the pages past the form
 			this.ClientSize = new System.Drawing.Size(1000, 1009);
 			this.Controls.Add(this.pa_selectLicenseFile);
 			this.Controls.Add(this.GroupBox1);

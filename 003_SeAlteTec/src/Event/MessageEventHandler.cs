@@ -36,6 +36,13 @@ namespace Se.AlteTec.Event {
 		FatalError = 0x0020,
 		ProgressStart = 0x0040,
 		EndInstallationQuestion = 0x0080,
+		OperationStarted = 0x0100,
+		OperationDone = 0x0200,
+		OperationErrorOccured = 0x0400,
+		ProgressValueChange = 0x0800,
+		ProgressMaxValueChange = 0x1000,
+		MessageBoxWarning = 0x2000,
+		MessageBoxError = 0x4000,
 
 		/// <summary>
 		/// Sets every bit 0x01 to 0x80, so a mask test against it matches every other type.

@@ -72,7 +72,22 @@ namespace Se.AlteTec.Installation {
 		/// <summary>
 		/// Called after the installation of this installation part has finished
 		/// </summary>
-		AfterInstallation
+		AfterInstallation,
+		SelectedWebServer,
+		PreConnectToDatabase,
+		ConnectToDatabase,
+		AfterConnectToDatabase,
+		PostConnectToDatabase,
+		AfterCopyFiles,
+		PostCopyFiles,
+		AfterCreateFolders,
+		PostCreateFolders,
+		AfterCreateVirtualDirectories,
+		PostCreateVirtualDirectories,
+		AfterWebConfigEdit,
+		PostWebConfigEdit,
+		AfterMergeLicense,
+		PostMergeLicense
 	}
 }
 #endregion

@@ -3,7 +3,6 @@ using Se.AlteTec.Installation;
 using System.Xml;
 using System.Xml.Serialization;
 using System.IO;
-using Se.AlteTec.Win32Security;
 using System.Collections;
 using System.Security.Principal;
 using System.Windows.Forms;
