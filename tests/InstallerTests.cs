@@ -1,9 +1,14 @@
 using System;
 using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Xml;
 using System.Threading;
 using Installation.Configuration;
 using Se.AlteTec.Collections;
 using Se.AlteTec.Data;
+using Se.AlteTec.DirectoryServices.IIs;
+using Se.AlteTec.Installation;
 using Se.AlteTec.Event;
 using Se.AlteTec.Threading;
 using Xunit;
@@ -22,6 +27,48 @@ namespace Tests
 			Assert.False(config.InstallSettings_SelectCustomDatabase);
 			Assert.Equal("configuration", config.WebConfig.Name);
 			Assert.NotNull(config.WebConfig.SelectSingleNode("system.web/httpModules/add[@type='EmailEncoder.Core.EmailEncoderModule, EmailEncoder']"));
+		}
+
+		[Fact]
+		public void InstallStepMergesTheWebConfigFragmentOnce()
+		{
+			string site = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(site);
+			File.WriteAllText(Path.Combine(site, "web.config"), "<configuration><system.web><compilation debug=\"false\" /></system.web></configuration>");
+			XmlElement fragment = InstallationConfiguration.LoadConfiguration("Files/setupconfig.xml").WebConfig;
+			new WebConfigurationUtil(site).MergeXmlData(fragment);
+			new WebConfigurationUtil(site).MergeXmlData(fragment);
+
+			XmlDocument webConfig = new XmlDocument();
+			webConfig.Load(Path.Combine(site, "web.config"));
+			Assert.Equal("configSections", webConfig.DocumentElement.FirstChild.Name);
+			Assert.Equal(1, webConfig.SelectNodes("//httpModules/add").Count);
+			Assert.Equal(1, webConfig.SelectNodes("//system.web/compilation").Count);
+			Directory.Delete(site, true);
+		}
+
+		[Fact]
+		public void MetabaseListsSitesAndCreatesFolders()
+		{
+			IIsWebServer site = new IIsWebService("localhost").WebServers.Single(s => s.ServerComment == "EmailEncoder test site");
+			Assert.Equal(8080, site.DefaultPort);
+			Assert.Equal("/tmp/emailencoder-site", site.RootVirtualDir.PhysicalPath);
+			Assert.Equal("", site.RootVirtualDir.VirtualPath);
+
+			string name = "f" + Guid.NewGuid().ToString("N");
+			Assert.False(site.WebFolderExists(name + "/sub"));
+			IIsWebFolder folder = site.CreateWebFolder(name + "/sub", "/tmp/elsewhere");
+			folder.CreateApplication(ApplicationRunningMode.OutOfProcess);
+			Assert.True(site.WebFolderExists(name + "/sub"));
+			Assert.Equal("/" + name + "/sub", folder.VirtualPath);
+			Assert.Equal("/tmp/elsewhere", folder.PhysicalPath);
+			Assert.Equal(1, folder.AppIsolated);
+
+			XmlDocument metabase = new XmlDocument();
+			metabase.Load("metabase.xml");
+			XmlNode written = metabase.SelectSingleNode("//entry[@name='" + name + "']");
+			Assert.Equal("IIsWebDirectory", written.Attributes["class"].Value);
+			Assert.Equal("/tmp/elsewhere", written.SelectSingleNode("entry[@name='sub']/property[@name='Path']").InnerText);
 		}
 
 		[Fact]

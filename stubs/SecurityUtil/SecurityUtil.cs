@@ -16,7 +16,8 @@ namespace Microsoft.Win32.Security
 		/// </summary>
 		public static void AddAllRightsForSidToFolder(string sid, string folder)
 		{
-			if (chmod(folder, Convert.ToUInt32("777", 8)) != 0)
+			// The installer joins paths with backslashes; MONO_IOMAP maps them for managed calls only.
+			if (chmod(folder.Replace('\\', '/'), Convert.ToUInt32("777", 8)) != 0)
 				throw new Win32Exception(Marshal.GetLastWin32Error());
 		}
 	}
