@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using EmailEncoder.Core.EmailProtector;
-using Meridium.Web;
+using Se.AlteTec.Web;
 
 namespace EmailEncoder.Core
 {

@@ -4,9 +4,9 @@ using System.Threading;
 using System.Web;
 using System.Web.UI;
 using log4net;
-using Meridium.License;
+using Se.AlteTec.License;
 using EmailEncoder.Core.SessionHandler;
-using Meridium.Web;
+using Se.AlteTec.Web;
 
 namespace EmailEncoder.Core {
 	/// <summary>
@@ -268,10 +268,10 @@ namespace EmailEncoder.Core {
 								}
 								exceptionText += "[" + e1.GetType().Name + ": " + e1.Message + "\n" + e1.StackTrace + "\n]\n";
 							}
-							ctx.Response.Filter = new HttpDocumentTaggerFilter(ctx.Response.Filter, encoding,
+							ctx.Response.Filter = new HttpDocumentTaggerFilter(ctx.Response.Filter, encoding, ctx.Server,
 							                                                   "\n<!--EmailEncoderModule License error: " +
 							                                                   _licenseInvalidException.Message + "-->\n" +
-							                                                   "<!--: " + exceptionText + "-->");
+							                                                   "<!--: " + exceptionText + "-->", HtmlDocumentPosition.BeforeBodyEnd);
 							// Clears the license on every failing request, including any value set
 							// at startup.
 							_license = null;

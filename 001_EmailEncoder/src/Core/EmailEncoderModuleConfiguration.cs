@@ -6,8 +6,8 @@ using System.Drawing;
 using System.Web;
 using EmailEncoder.Core.EmailProtector;
 using log4net;
-using Meridium;
-using Meridium.Drawing;
+using Se.AlteTec;
+using Se.AlteTec.Drawing;
 namespace EmailEncoder.Core
 {
 	/// <summary>

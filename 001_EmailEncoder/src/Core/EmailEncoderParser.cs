@@ -8,7 +8,7 @@ using System.Threading;
 using System.Web;
 using EmailEncoder.Core.EmailProtector;
 using log4net;
-using Meridium;
+using Se.AlteTec;
 
 #endregion
 
@@ -269,7 +269,7 @@ namespace EmailEncoder.Core
 
 		private string GenerateDecodeScript()
 		{
-			var scriptBuilder = new Meridium.Web.JScriptBuilder(EmailEncoderFilter.DebugEnabled);
+			var scriptBuilder = new Se.AlteTec.Web.JScriptBuilder(EmailEncoderFilter.DebugEnabled);
 
 			if (EmailEncoderModuleConfiguration.Instance.RenderCss && _protector.AdditionalStyleIncludes != null)
 			{
@@ -293,7 +293,7 @@ namespace EmailEncoder.Core
 			}
 
 			scriptBuilder.AppendLine(string.Format("<script type=\"text/javascript\" >//<![CDATA[", new object[0]));
-			scriptBuilder.AppendLine(string.Format("var smwee = new emailEncoder('{0}',{1},{2});", Meridium.Web.JScriptUtil.ApplicationBasePath, EmailEncoderModule.Config.AddTitleOnMailtoLinks.ToString().ToLower(), EmailEncoderModule.Config.DisableAjaxDialogs.ToString().ToLower()));
+			scriptBuilder.AppendLine(string.Format("var smwee = new emailEncoder('{0}',{1},{2});", Se.AlteTec.Web.JScriptUtil.ApplicationBasePath, EmailEncoderModule.Config.AddTitleOnMailtoLinks.ToString().ToLower(), EmailEncoderModule.Config.DisableAjaxDialogs.ToString().ToLower()));
 			scriptBuilder.AppendLine("//]]>").AppendLine("</script>");
 
 			return scriptBuilder.ToString();
@@ -476,7 +476,7 @@ namespace EmailEncoder.Core
 					Resources.EmailEncoder.EmailEncoderParser_EncryptedAddress +
 					"</span>";
 			}
-			else if ((EmailEncoderModule.Config.EmailEncoderMode & EmailEncodeModes.DontChangeText) > 0)
+			else if ((EmailEncoderModule.Config.EmailEncoderMode & EmailEncodeModes.PartOfOrignal) > 0)
 			{
 				visibleData = CreatePartOfVisibleText(visibleString);
 			}
@@ -534,10 +534,10 @@ namespace EmailEncoder.Core
 		private static string _emailEncoderJavaScriptUrl;
 		private static string EmailEncoderJavaScriptUrl => _emailEncoderJavaScriptUrl ?? (_emailEncoderJavaScriptUrl = EmailEncoderModuleConfiguration.FindExistingFilePath(
 				// Optimized source file
-				Meridium.Web.JScriptUtil.ApplicationBasePath + "EmailEncoder/Scripts/EmailEncoder-min.js",
+				Se.AlteTec.Web.JScriptUtil.ApplicationBasePath + "EmailEncoder/Scripts/EmailEncoder-min.js",
 
 				// Readable source file
-				Meridium.Web.JScriptUtil.ApplicationBasePath + "EmailEncoder/Scripts/EmailEncoder.js"));
+				Se.AlteTec.Web.JScriptUtil.ApplicationBasePath + "EmailEncoder/Scripts/EmailEncoder.js"));
 
 
 		internal bool MUsePerformanceUpgrade3 = true;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Text.RegularExpressions;
-using Meridium.Text;
+using Se.AlteTec.Text;
 
 namespace EmailEncoder.Core {
 	/// <summary>

@@ -5,8 +5,8 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Windows.Forms;
 using EmailEncoder.Core.EmailProtector;
-using Meridium;
-using Meridium.Drawing;
+using Se.AlteTec;
+using Se.AlteTec.Drawing;
 
 namespace EmailEncoder.Core
 {
@@ -171,7 +171,7 @@ namespace EmailEncoder.Core
             sb.Append(ImageUtil.ColorToRgbString(Color));
             sb.Append(ImageUtil.ColorToRgbString(BackgroundColor));
             if (Font != null)
-                sb.Append(FontUtil.ToString(Font));
+                sb.Append(FontUtil.ParseFont(Font));
             if (Padding != Padding.Empty)
             {
                 sb.AppendFormat("{0},{1},{2},{3}", Padding.Left, Padding.Top, Padding.Right, Padding.Bottom);
@@ -222,7 +222,7 @@ namespace EmailEncoder.Core
             }
             if (Font != null)
             {
-                parameters.Add(ParameterImageFont, protector.Encrypt(salt, FontUtil.ToString(Font)));
+                parameters.Add(ParameterImageFont, protector.Encrypt(salt, FontUtil.ParseFont(Font)));
             }
 
             if(Padding != Padding.Empty)

@@ -138,7 +138,7 @@ namespace EmailEncoder.EmailEncoder {
 	document.location='{0}';
 //]]>
 </script>",
-                    Meridium.Web.JScriptUtil.EscapeQuotes(DecryptedLink.Link));
+                    Se.AlteTec.Web.JScriptUtil.EscapeQuotes(DecryptedLink.Link));
             }
 
             return content;

@@ -9,6 +9,7 @@ using Se.AlteTec.License;
 using System.Collections.Specialized;
 using System.Configuration;
 using System.Runtime;
+using EmailEncoder.Core;
 
 namespace Se.AlteTec.Web
 {
@@ -780,7 +781,7 @@ namespace Se.AlteTec.Web
                         // a null license.
                         license = null;
                     }
-                    application.Context.Response.Filter = new EmailEncoderFilter(application.Context.Response.Filter, enc, license);
+                    application.Context.Response.Filter = new EmailEncoderFilter(application.Context.Response.Filter, enc, application.Context.Request.Url);
                 }
 			}
 		}

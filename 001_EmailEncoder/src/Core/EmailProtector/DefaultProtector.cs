@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Meridium;
-using Meridium.Web;
+using Se.AlteTec;
+using Se.AlteTec.Web;
 
 namespace EmailEncoder.Core.EmailProtector
 {

@@ -2,9 +2,9 @@ namespace EmailEncoder.Core.EmailProtector {
     using System;
     using System.Collections.Generic;
     using System.Text;
-    using Meridium;
-    using Meridium.Collections.Generic;
-    using Meridium.Web;
+    using Se.AlteTec;
+    using Se.AlteTec.Collections.Generic;
+    using Se.AlteTec.Web;
 
     public abstract class EmailProtectorBase : IEmailProtector {
         private Encoding _encoding = Encoding.UTF8;

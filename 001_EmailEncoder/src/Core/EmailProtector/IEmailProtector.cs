@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using EmailEncoder.Core;
-using Meridium;
+using Se.AlteTec;
 
 namespace EmailEncoder.Core.EmailProtector
 {
@@ -36,7 +36,7 @@ namespace EmailEncoder.Core.EmailProtector
         /// Builds the link parameters carrying the encrypted link. requestedUri is the page the
         /// link was found on.
         /// </summary>
-        Meridium.ParameterString CreateEncryptedLinkParameters(string link, Uri requestedUri);
+        Se.AlteTec.ParameterString CreateEncryptedLinkParameters(string link, Uri requestedUri);
         /// <summary>
         /// The salt must be the one passed to Encrypt for the same data.
         /// </summary>

@@ -27,7 +27,7 @@ namespace EmailEncoder.Core.EmailProtector
                 include =
                     string.Format(@"<!--[{0}]>{1}{2}{1}<![endif]-->", Condition, Environment.NewLine, include);
             // Href and Media are written unescaped, so they must already be HTML safe.
-            return include; // supposed to be fixed code, use Meridium.Web.CrossBrowserScripting.EscapeHtml if you want to insert vars into the code.
+            return include; // supposed to be fixed code, use Se.AlteTec.Web.CrossBrowserScripting.EscapeHtml if you want to insert vars into the code.
         }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using log4net;
-using Meridium.Reflection;
+using Se.AlteTec.Reflection;
 
 namespace EmailEncoder.Core.SessionHandler
 {

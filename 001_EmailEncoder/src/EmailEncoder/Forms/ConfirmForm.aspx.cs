@@ -1,7 +1,7 @@
 using System;
 using EmailEncoder.Core;
-using Meridium;
-using Meridium.Drawing;
+using Se.AlteTec;
+using Se.AlteTec.Drawing;
 
 namespace EmailEncoder.EmailEncoder.Forms
 {

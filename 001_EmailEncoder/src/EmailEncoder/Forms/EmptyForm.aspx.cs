@@ -4,8 +4,8 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using EmailEncoder.Core;
-using Meridium.Drawing;
-using Meridium.Web;
+using Se.AlteTec.Drawing;
+using Se.AlteTec.Web;
 
 namespace EmailEncoder.EmailEncoder.Forms
 {

@@ -35,7 +35,7 @@ namespace EmailEncoder.EmailEncoder.Forms {
 				// Built once per control instance. It carries s and e, plus l only when the
 				// request has it.
 				if(_linkQuery == null) {
-					var query = new Meridium.ParameterString();
+					var query = new Se.AlteTec.ParameterString();
 					query.Add("s", Request["s"]);
 					query.Add("e", Request["e"]);
 					if(Request["l"] != null) {

@@ -1,0 +1,1 @@
+/* Script of the default protector, which decodes its links in the browser. */

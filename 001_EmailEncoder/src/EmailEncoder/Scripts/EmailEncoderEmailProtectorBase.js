@@ -1,0 +1,1 @@
+/* Script of the protectors that show the protector page (EmailProtectorBase). */

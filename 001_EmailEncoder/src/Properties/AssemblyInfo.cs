@@ -1,0 +1,4 @@
+using Se.AlteTec.License;
+
+// The module's licence: "EmailEncoder" in beldaviaLicense.config in the site's folder.
+[assembly: LicenseSettings("EmailEncoder")]
