@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Web;
+using System.Web.Hosting;
+
+namespace Tests
+{
+	/// <summary>
+	/// Runs a copy of the site (001_EmailEncoder/src, with its bin) in ASP.NET in this process, so a
+	/// test sends requests through the site's own web.config, modules, handlers and pages.
+	/// </summary>
+	public class SiteHost : MarshalByRefObject
+	{
+		public static string Root
+		{
+			get { return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_EmailEncoder/src")); }
+		}
+
+		/// <summary>
+		/// A copy of the site whose web.config has the given settings ("httpModule" names the module
+		/// type), plus the given files (path, content, ...).
+		/// </summary>
+		public static SiteHost Create(IDictionary<string, string> settings, params string[] files)
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "ee-site-" + Guid.NewGuid().ToString("N"));
+			Copy(Root, dir);
+			File.Copy(typeof(SiteHost).Assembly.Location, Path.Combine(dir, "bin", "Tests.dll"));
+			string config = File.ReadAllText(Path.Combine(dir, "web.config"));
+			foreach (KeyValuePair<string, string> setting in settings)
+				if (setting.Key == "httpModule")
+					config = config.Replace("EmailEncoder.Core.EmailEncoderModule, EmailEncoder", setting.Value);
+				else
+					config = System.Text.RegularExpressions.Regex.Replace(config, "<add key=\"" + setting.Key + "\" value=\"[^\"]*\" />",
+					"<add key=\"" + setting.Key + "\" value=\"" + setting.Value + "\" />");
+			File.WriteAllText(Path.Combine(dir, "web.config"), config);
+			for (int i = 0; i < files.Length; i += 2)
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, files[i])));
+				File.WriteAllText(Path.Combine(dir, files[i]), files[i + 1]);
+			}
+			return (SiteHost) ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", dir);
+		}
+
+		private static void Copy(string source, string target)
+		{
+			Directory.CreateDirectory(target);
+			foreach (string file in Directory.GetFiles(source))
+				if (!file.EndsWith(".cs"))
+					File.Copy(file, Path.Combine(target, Path.GetFileName(file)));
+			foreach (string dir in Directory.GetDirectories(source))
+				Copy(dir, Path.Combine(target, Path.GetFileName(dir)));
+		}
+
+		public override object InitializeLifetimeService()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// Sends a request; the answer is "status\nheaders\n\nbody". A post is sent when form is set.
+		/// </summary>
+		public string Request(string page, string query, string cookie, string form)
+		{
+			StringWriter output = new StringWriter();
+			Worker worker = new Worker(page, query, output, cookie, form);
+			HttpRuntime.ProcessRequest(worker);
+			worker.Done.WaitOne(60000);
+			return worker.Status + "\n" + worker.Headers + "\n" + output;
+		}
+
+		private class Worker : SimpleWorkerRequest
+		{
+			public readonly ManualResetEvent Done = new ManualResetEvent(false);
+			public int Status;
+			public readonly StringBuilder Headers = new StringBuilder();
+			private readonly string _cookie;
+			private readonly byte[] _form;
+
+			public Worker(string page, string query, TextWriter output, string cookie, string form) : base(page, query, output)
+			{
+				_cookie = cookie;
+				_form = form == null ? null : Encoding.UTF8.GetBytes(form);
+			}
+
+			public override string GetHttpVerbName() { return _form == null ? "GET" : "POST"; }
+			public override byte[] GetPreloadedEntityBody() { return _form; }
+			public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+
+			public override string GetKnownRequestHeader(int index)
+			{
+				if (index == HeaderCookie) return _cookie;
+				if (_form != null && index == HeaderContentType) return "application/x-www-form-urlencoded";
+				if (_form != null && index == HeaderContentLength) return _form.Length.ToString();
+				return base.GetKnownRequestHeader(index);
+			}
+
+			public override void SendStatus(int statusCode, string statusDescription) { Status = statusCode; }
+			public override void SendKnownResponseHeader(int index, string value) { Headers.Append(GetKnownResponseHeaderName(index) + ": " + value + "\n"); }
+			public override void SendUnknownResponseHeader(string name, string value) { Headers.Append(name + ": " + value + "\n"); }
+			public override void EndOfRequest() { base.EndOfRequest(); Done.Set(); }
+		}
+	}
+}
