@@ -76,15 +76,21 @@ namespace Tests
 			public readonly ManualResetEvent Done = new ManualResetEvent(false);
 			public int Status;
 			public readonly StringBuilder Headers = new StringBuilder();
+			private readonly string _page;
 			private readonly string _cookie;
 			private readonly byte[] _form;
 
 			public Worker(string page, string query, TextWriter output, string cookie, string form) : base(page, query, output)
 			{
+				_page = page;
 				_cookie = cookie;
 				_form = form == null ? null : Encoding.UTF8.GetBytes(form);
 			}
 
+			public override string GetUriPath() { return "/" + _page; }
+			public override string GetFilePath() { return "/" + _page; }
+			public override string GetPathInfo() { return ""; }
+			public override string GetFilePathTranslated() { return Path.Combine(GetAppPathTranslated(), _page); }
 			public override string GetHttpVerbName() { return _form == null ? "GET" : "POST"; }
 			public override byte[] GetPreloadedEntityBody() { return _form; }
 			public override bool IsEntireEntityBodyIsPreloaded() { return true; }
@@ -101,6 +107,56 @@ namespace Tests
 			public override void SendKnownResponseHeader(int index, string value) { Headers.Append(GetKnownResponseHeaderName(index) + ": " + value + "\n"); }
 			public override void SendUnknownResponseHeader(string name, string value) { Headers.Append(name + ": " + value + "\n"); }
 			public override void EndOfRequest() { base.EndOfRequest(); Done.Set(); }
+		}
+	}
+}
+
+namespace Tests
+{
+	/// <summary>
+	/// A visitor of a SiteHost site who keeps the session cookie and follows the site's own links.
+	/// </summary>
+	public class Visitor
+	{
+		private readonly SiteHost _site;
+		private string _cookie;
+
+		public Visitor(SiteHost site)
+		{
+			_site = site;
+		}
+
+		/// <summary>
+		/// Requests a path such as "Default.aspx?a=b" (html entities allowed); post sends the fields
+		/// ("name", "value", ...) together with the page's __VIEWSTATE.
+		/// </summary>
+		public string Request(string url, string page = null, params string[] post)
+		{
+			string[] parts = System.Web.HttpUtility.HtmlDecode(url).TrimStart('/').Split(new[] { '?' }, 2);
+			string form = null;
+			if (page != null)
+			{
+				StringBuilder fields = new StringBuilder("__VIEWSTATE=" + HttpUtility.UrlEncode(System.Text.RegularExpressions.Regex.Match(page, "name=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value));
+				for (int i = 0; i < post.Length; i += 2)
+					fields.Append("&" + HttpUtility.UrlEncode(post[i]) + "=" + HttpUtility.UrlEncode(post[i + 1]));
+				form = fields.ToString();
+			}
+			string answer = _site.Request(parts[0], parts.Length > 1 ? parts[1] : "", _cookie, form);
+			System.Text.RegularExpressions.Match cookie = System.Text.RegularExpressions.Regex.Match(answer, "Set-Cookie: ([^;\\n]*)");
+			if (cookie.Success)
+				_cookie = cookie.Groups[1].Value;
+			return answer;
+		}
+
+		/// <summary>
+		/// Follows the n-th encoded link of Default.aspx to the protector page.
+		/// </summary>
+		public string FollowEncodedLink(int n)
+		{
+			string page = Request("Default.aspx");
+			string href = System.Text.RegularExpressions.Regex.Matches(page, "href=\"(EmailEncoderEmbed.aspx[^\"]*)\"")[n].Groups[1].Value;
+			string redirect = Request(href);
+			return Request(System.Text.RegularExpressions.Regex.Match(redirect, "Location: (.*)\n").Groups[1].Value);
 		}
 	}
 }

@@ -161,6 +161,90 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ImageUrlBuilderRoundTrips()
+		{
+			ImageUrlBuilder builder = new ImageUrlBuilder("åsa@example.se")
+				{
+					Encoding = Encoding.GetEncoding("iso-8859-1"),
+					Color = System.Drawing.Color.FromArgb(1, 2, 3),
+					BackgroundColor = System.Drawing.Color.FromArgb(200, 201, 202),
+					Font = new System.Drawing.Font("Arial", 10, System.Drawing.FontStyle.Bold),
+					Padding = new System.Windows.Forms.Padding(10, 5, 10, 3),
+					MinSize = new System.Drawing.Size(60, 25)
+				};
+			string url = builder.ToString();
+			Assert.StartsWith("EmailEncoderEmbed.aspx?ite=", url);
+			Assert.DoesNotContain("example", url);
+			// The browser turns the &amp; of the img src back into & before the handler parses it.
+			ImageUrlBuilder parsed = ImageUrlBuilder.Parse(HttpUtility.HtmlDecode(url.Substring(url.IndexOf('?') + 1)));
+			Assert.Equal(builder.ToUniqueString(), parsed.ToUniqueString());
+			Assert.Equal("iso-8859-1", parsed.Encoding.BodyName);
+		}
+
+		[Fact]
+		public void EmbedHandlerDrawsImagesAndLeadsLinksOn()
+		{
+			Visitor visitor = new Visitor(SiteHost.Create(new Dictionary<string, string> { { "EmailEncoderMode", "TextAndImage" } }));
+			string page = visitor.Request("Default.aspx");
+			string image = visitor.Request(Regex.Match(page, "<img class=\"emailEncoderImage\" src=\"([^\"]*)\"").Groups[1].Value);
+			Assert.StartsWith("200\n", image);
+			Assert.Contains("Content-Type: image/png", image);
+			string link = visitor.Request(Regex.Match(page, "href=\"(EmailEncoderEmbed.aspx[^\"]*)\"").Groups[1].Value);
+			Assert.StartsWith("302\n", link);
+			Assert.Matches("Location: /EmailEncoder/EmailProtector.aspx\\?s=[^&]+&e=", link);
+			Assert.StartsWith("404\n", visitor.Request("EmailEncoderEmbed.aspx?a=System&t=missing.js"));
+
+			visitor = new Visitor(SiteHost.Create(new Dictionary<string, string> { { "EmailProtectorType", "EmailEncoder.Core.EmailProtector.DefaultProtector, EmailEncoder" } }));
+			page = visitor.Request("Default.aspx");
+			Assert.Contains("/EmailEncoder/Scripts/EmailEncoderDefaultProtector.js", page);
+			string forward = visitor.Request(Regex.Match(page, "href=\"(EmailEncoderEmbed.aspx\\?m=[^\"]*)\"").Groups[1].Value);
+			Assert.Contains("<meta http-equiv=\"refresh\" content=\"0;url=mailto:support@example.com?subject=", forward);
+			Assert.Contains("Decrypted Link: <br /><a href=\"mailto:support@example.com?subject=", forward);
+			Assert.Contains("<img src=\"EmailEncoderEmbed.aspx?it=", forward);
+		}
+
+		[Fact]
+		public void ProtectorsRevealTheLinkOnlyForTheRightAnswer()
+		{
+			SiteHost site = SiteHost.Create(new Dictionary<string, string> { { "EmailProtectorType", "EmailEncoder.Core.EmailProtector.MathProblemProtector, EmailEncoder" } });
+			Visitor visitor = new Visitor(site);
+			string form = visitor.FollowEncodedLink(0);
+			Assert.Contains("You may click on links only if you solve the math problem.", form);
+			Assert.DoesNotContain("support@example.com", form);
+			foreach (string wrong in new[] { "", "-99" })
+			{
+				string refused = visitor.Request("EmailEncoder/EmailProtector.aspx?" + Regex.Match(form, "action=\"EmailProtector.aspx\\?([^\"]*)\"").Groups[1].Value, form,
+					"ctl03$validatorControl$MathTextBox", wrong);
+				Assert.Contains("Math Problem validation failed!", refused);
+				Assert.DoesNotContain("support@example.com", refused);
+			}
+			string solved = visitor.Request("EmailEncoder/EmailProtector.aspx?" + Regex.Match(form, "action=\"EmailProtector.aspx\\?([^\"]*)\"").Groups[1].Value, form,
+				"ctl03$validatorControl$MathTextBox", Solve(Regex.Match(form, "<div class=\"ee-math\">\\s*(\\S+) (\\S+) (\\S+) =").Groups));
+			Assert.Contains("<a href=\"mailto:support@example.com?subject=This%20email%20has%20passed%20an%20Unregistered", solved);
+			Assert.Contains("info@example.com", visitor.Request("Default.aspx"));
+			Assert.Contains("in...@example.com", new Visitor(site).Request("Default.aspx"));
+
+			visitor = new Visitor(SiteHost.Create(new Dictionary<string, string> { { "EmailProtectorType", "EmailEncoder.Core.EmailProtector.ConfirmProtector, EmailEncoder" } }));
+			form = visitor.FollowEncodedLink(0);
+			string action = "EmailEncoder/EmailProtector.aspx?" + Regex.Match(form, "action=\"EmailProtector.aspx\\?([^\"]*)\"").Groups[1].Value;
+			string first = visitor.Request(action, form, "ctl03$ImageButton1.x", "5", "ctl03$ImageButton1.y", "5");
+			string second = visitor.Request(action, form, "ctl03$ImageButton2.x", "5", "ctl03$ImageButton2.y", "5");
+			string yes = first.Contains("mailto:") ? first : second, no = first.Contains("mailto:") ? second : first;
+			Assert.Contains("<a href=\"mailto:support@example.com?subject=", yes);
+			Assert.DoesNotContain("mailto:", no);
+			Assert.Contains("type=\"image\"", no);
+		}
+
+		private static string Solve(GroupCollection equation)
+		{
+			string[] words = { "One", "Two", "Three", "Four", "Five", "Six", "Seven", "Eight", "Nine" };
+			int a = Array.IndexOf(words, equation[1].Value) + 1, b = Array.IndexOf(words, equation[3].Value) + 1;
+			if (a == 0) a = int.Parse(equation[1].Value);
+			if (b == 0) b = int.Parse(equation[3].Value);
+			return (equation[2].Value == "+" || equation[2].Value == "plus" ? a + b : a - b).ToString();
+		}
+
+		[Fact]
 		public void EncodersRoundTrip()
 		{
 			DefaultEncoder encoder = new DefaultEncoder(Encoding.UTF8);

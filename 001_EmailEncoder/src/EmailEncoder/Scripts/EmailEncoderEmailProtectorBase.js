@@ -1,1 +1,2 @@
-/* Script of the protectors that show the protector page (EmailProtectorBase). */
+/* Script of the protectors that show the protector page (EmailProtectorBase); the dialog itself is
+   in EmailEncoder.js. */
