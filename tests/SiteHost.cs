@@ -20,8 +20,8 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A copy of the site whose web.config has the given settings ("httpModule" names the module
-		/// type), plus the given files (path, content, ...).
+		/// A copy of the site whose web.config has the given settings (a key that is not a name is
+		/// text that the value replaces), plus the given files (path, content, ...).
 		/// </summary>
 		public static SiteHost Create(IDictionary<string, string> settings, params string[] files)
 		{
@@ -30,8 +30,8 @@ namespace Tests
 			File.Copy(typeof(SiteHost).Assembly.Location, Path.Combine(dir, "bin", "Tests.dll"));
 			string config = File.ReadAllText(Path.Combine(dir, "web.config"));
 			foreach (KeyValuePair<string, string> setting in settings)
-				if (setting.Key == "httpModule")
-					config = config.Replace("EmailEncoder.Core.EmailEncoderModule, EmailEncoder", setting.Value);
+				if (!System.Text.RegularExpressions.Regex.IsMatch(setting.Key, "^\\w+$"))
+					config = config.Replace(setting.Key, setting.Value);
 				else
 					config = System.Text.RegularExpressions.Regex.Replace(config, "<add key=\"" + setting.Key + "\" value=\"[^\"]*\" />",
 					"<add key=\"" + setting.Key + "\" value=\"" + setting.Value + "\" />");

@@ -56,7 +56,7 @@ namespace Tests
 		[Fact]
 		public void OlderModuleEncodesThroughTheSameFilter()
 		{
-			SiteHost site = SiteHost.Create(new Dictionary<string, string> { { "httpModule", "Se.AlteTec.Web.EmailEncoderModule, EmailEncoder" } });
+			SiteHost site = SiteHost.Create(new Dictionary<string, string> { { "EmailEncoder.Core.EmailEncoderModule, EmailEncoder", "Se.AlteTec.Web.EmailEncoderModule, EmailEncoder" } });
 			string page = site.Request("Default.aspx", "", null, null);
 			Assert.Contains("in...@example.com", page);
 			Assert.StartsWith("mailto:support@example.com?subject=", DecryptFirstLink(page));
@@ -235,7 +235,7 @@ namespace Tests
 			Assert.Contains("type=\"image\"", no);
 		}
 
-		private static string Solve(GroupCollection equation)
+		internal static string Solve(GroupCollection equation)
 		{
 			string[] words = { "One", "Two", "Three", "Four", "Five", "Six", "Seven", "Eight", "Nine" };
 			int a = Array.IndexOf(words, equation[1].Value) + 1, b = Array.IndexOf(words, equation[3].Value) + 1;

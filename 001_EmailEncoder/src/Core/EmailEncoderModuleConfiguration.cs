@@ -72,6 +72,7 @@ namespace EmailEncoder.Core
 		private bool? _sendMailFormCopy;
 		private bool? _rememberValidation;
 		private string _captchaPrivateKey;
+		private string _captchaVerifyUrl;
 		private Type _emailProtectorType;
 		private string _emailEncryptorKey;
 		private Color _protectorButtonBackgroundColor = Color.Empty;
@@ -534,6 +535,19 @@ namespace EmailEncoder.Core
 				if (_captchaPrivateKey == null)
 					_captchaPrivateKey = GetConfigurationValue("CaptchaPrivateKey", String.Empty);
 				return _captchaPrivateKey;
+			}
+		}
+
+		/// <summary>
+		/// The reCAPTCHA verify service that the captcha answers are posted to.
+		/// </summary>
+		public string CaptchaVerifyUrl
+		{
+			get
+			{
+				if (_captchaVerifyUrl == null)
+					_captchaVerifyUrl = GetConfigurationValue("CaptchaVerifyUrl", "http://www.google.com/recaptcha/verify");
+				return _captchaVerifyUrl;
 			}
 		}
 

@@ -92,7 +92,7 @@ namespace EmailEncoder.EmailEncoder.Controls
 				gRecaptchaResponse += "&challenge=" + Request.Params[ValueFieldId.Replace("_", "$")];
 				gRecaptchaResponse += "&response=" + Request.Params[InputFieldId.Replace("_", "$")];
 				var byteArray = System.Text.Encoding.ASCII.GetBytes(gRecaptchaResponse);
-				var responseArray = myWebClient.UploadData("http://www.google.com/recaptcha/verify", "POST", byteArray);
+				var responseArray = myWebClient.UploadData(EmailEncoderModule.Config.CaptchaVerifyUrl, "POST", byteArray);
 				if (System.Text.Encoding.ASCII.GetString(responseArray).StartsWith("true"))
 				{
 					_errorMessage = string.Empty;

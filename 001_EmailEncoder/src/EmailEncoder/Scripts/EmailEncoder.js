@@ -34,14 +34,20 @@ emailEncoder.prototype.showEEDialog = function (query) {
     this.load('GET', this.protectorUrl + query + '&js=true', null);
 };
 
-/* Posts the dialog's form (every named field, the given ones among them) with the link query. */
+/* Posts the dialog's form with the link query. The fields whose ids are given are also posted
+   under the server names that their ids stand for ("a_b" is "a$b"). */
 emailEncoder.prototype.submitEEMailForm = function (query, subjectId, messageId, senderId, inputId, valueId) {
     var form = document.getElementById('eeDialog').getElementsByTagName('form')[0];
     var data = [];
+    var add = function (name, value) { data.push(encodeURIComponent(name) + '=' + encodeURIComponent(value)); };
     for (var i = 0; i < form.elements.length; i++) {
         var field = form.elements[i];
-        if (!field.name || field.type == 'submit' || field.type == 'button' || field.type == 'image') continue;
-        data.push(encodeURIComponent(field.name) + '=' + encodeURIComponent(field.value));
+        if (field.name && field.type != 'submit' && field.type != 'button' && field.type != 'image') add(field.name, field.value);
+    }
+    var ids = [subjectId, messageId, senderId, inputId, valueId];
+    for (var j = 0; j < ids.length; j++) {
+        var element = ids[j] && document.getElementById(ids[j]);
+        if (element && element.name != ids[j].replace(/_/g, '$')) add(ids[j].replace(/_/g, '$'), element.value);
     }
     this.load('POST', this.protectorUrl + query + '&js=true', data.join('&'));
 };
