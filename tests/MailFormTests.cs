@@ -24,9 +24,21 @@ namespace Tests
 			{
 				_process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/python3",
 					"-m aiosmtpd -n -l 127.0.0.1:2526 -c aiosmtpd.handlers.Mailbox " + Folder) { UseShellExecute = false });
-				for (int i = 0; i < 100 && !Directory.Exists(Path.Combine(Folder, "new")); i++)
+				for (int i = 0; i < 100 && !Listening(); i++)
 					Thread.Sleep(100);
-				Thread.Sleep(500);
+			}
+
+			private static bool Listening()
+			{
+				try
+				{
+					new TcpClient("127.0.0.1", 2526).Close();
+					return true;
+				}
+				catch (SocketException)
+				{
+					return false;
+				}
 			}
 
 			public string[] Mails

@@ -45,7 +45,8 @@ namespace Se.AlteTec.Event {
 		MessageBoxError = 0x4000,
 
 		/// <summary>
-		/// Sets every bit 0x01 to 0x80, so a mask test against it matches every other type.
+		/// Sets every bit 0x01 to 0x80, so a mask test against it matches every type up to
+		/// EndInstallationQuestion.
 		/// </summary>
 		Invalid = 0x00FF
 	}

@@ -24,7 +24,6 @@ emailEncoder.prototype.init = function () {
         if (this.decodeDefaultLink && /(^|&)m=/.test(query)) {
             links[i].setAttribute('href', this.decodeDefaultLink(query));
         } else if (/(^|&)s=/.test(query) && /(^|&)e=/.test(query)) {
-            if (this.addTitle && !links[i].title) links[i].title = links[i].innerHTML.replace(/<[^>]*>/g, '');
             if (!this.disableAjax) links[i].onclick = (function (q) { return function () { self.showEEDialog(q); return false; }; })(query);
         }
     }
