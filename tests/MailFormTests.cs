@@ -67,10 +67,9 @@ namespace Tests
 
 		private static string Send(Visitor visitor, string form, params string[] fields)
 		{
-			string action = "EmailEncoder/EmailProtector.aspx?" + Regex.Match(form, "action=\"EmailProtector.aspx\\?([^\"]*)\"").Groups[1].Value;
 			List<string> post = new List<string>(fields);
 			post.AddRange(new[] { "ctl03$SubjectTextBox", Regex.Match(form, "value=\"([^\"]*)\"[^>]*name=\"ctl03\\$SubjectTextBox\"").Groups[1].Value, "ctl03$SendButton", "Send" });
-			return visitor.Request(action, form, post.ToArray());
+			return visitor.Submit(form, post.ToArray());
 		}
 
 		[Fact]
@@ -79,7 +78,7 @@ namespace Tests
 			Visitor visitor = new Visitor(MailSite("MailFormMathProblemProtector", "SendMailFormCopy", "true"));
 			string form = visitor.FollowEncodedLink(0);
 			Assert.DoesNotContain("support@example.com", form);
-			string answer = WebTests.Solve(Regex.Match(form, "<div class=\"ee-math\">\\s*(\\S+) (\\S+) (\\S+) =").Groups);
+			string answer = WebTests.Solve(form);
 			using (MailServer server = new MailServer())
 			{
 				string refused = Send(visitor, form, "ctl03$MessageTextBox", "", "ctl03$SenderEmailTextBox", "", "ctl03$validatorControl$MathTextBox", answer);

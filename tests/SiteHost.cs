@@ -149,6 +149,15 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// Posts the fields back to the protector page that form came from.
+		/// </summary>
+		public string Submit(string form, params string[] fields)
+		{
+			string query = System.Text.RegularExpressions.Regex.Match(form, "action=\"EmailProtector.aspx\\?([^\"]*)\"").Groups[1].Value;
+			return Request("EmailEncoder/EmailProtector.aspx?" + query, form, fields);
+		}
+
+		/// <summary>
 		/// Follows the n-th encoded link of Default.aspx to the protector page.
 		/// </summary>
 		public string FollowEncodedLink(int n)

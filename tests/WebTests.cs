@@ -213,30 +213,31 @@ namespace Tests
 			Assert.DoesNotContain("support@example.com", form);
 			foreach (string wrong in new[] { "", "-99" })
 			{
-				string refused = visitor.Request("EmailEncoder/EmailProtector.aspx?" + Regex.Match(form, "action=\"EmailProtector.aspx\\?([^\"]*)\"").Groups[1].Value, form,
-					"ctl03$validatorControl$MathTextBox", wrong);
+				string refused = visitor.Submit(form, "ctl03$validatorControl$MathTextBox", wrong);
 				Assert.Contains("Math Problem validation failed!", refused);
 				Assert.DoesNotContain("support@example.com", refused);
 			}
-			string solved = visitor.Request("EmailEncoder/EmailProtector.aspx?" + Regex.Match(form, "action=\"EmailProtector.aspx\\?([^\"]*)\"").Groups[1].Value, form,
-				"ctl03$validatorControl$MathTextBox", Solve(Regex.Match(form, "<div class=\"ee-math\">\\s*(\\S+) (\\S+) (\\S+) =").Groups));
+			string solved = visitor.Submit(form, "ctl03$validatorControl$MathTextBox", Solve(form));
 			Assert.Contains("<a href=\"mailto:support@example.com?subject=This%20email%20has%20passed%20an%20Unregistered", solved);
 			Assert.Contains("info@example.com", visitor.Request("Default.aspx"));
 			Assert.Contains("in...@example.com", new Visitor(site).Request("Default.aspx"));
 
 			visitor = new Visitor(SiteHost.Create(new Dictionary<string, string> { { "EmailProtectorType", "EmailEncoder.Core.EmailProtector.ConfirmProtector, EmailEncoder" } }));
 			form = visitor.FollowEncodedLink(0);
-			string action = "EmailEncoder/EmailProtector.aspx?" + Regex.Match(form, "action=\"EmailProtector.aspx\\?([^\"]*)\"").Groups[1].Value;
-			string first = visitor.Request(action, form, "ctl03$ImageButton1.x", "5", "ctl03$ImageButton1.y", "5");
-			string second = visitor.Request(action, form, "ctl03$ImageButton2.x", "5", "ctl03$ImageButton2.y", "5");
+			string first = visitor.Submit(form, "ctl03$ImageButton1.x", "5", "ctl03$ImageButton1.y", "5");
+			string second = visitor.Submit(form, "ctl03$ImageButton2.x", "5", "ctl03$ImageButton2.y", "5");
 			string yes = first.Contains("mailto:") ? first : second, no = first.Contains("mailto:") ? second : first;
 			Assert.Contains("<a href=\"mailto:support@example.com?subject=", yes);
 			Assert.DoesNotContain("mailto:", no);
 			Assert.Contains("type=\"image\"", no);
 		}
 
-		internal static string Solve(GroupCollection equation)
+		/// <summary>
+		/// The answer to the math problem that the protector form shows.
+		/// </summary>
+		internal static string Solve(string form)
 		{
+			GroupCollection equation = Regex.Match(form, "<div class=\"ee-math\">\\s*(\\S+) (\\S+) (\\S+) =").Groups;
 			string[] words = { "One", "Two", "Three", "Four", "Five", "Six", "Seven", "Eight", "Nine" };
 			int a = Array.IndexOf(words, equation[1].Value) + 1, b = Array.IndexOf(words, equation[3].Value) + 1;
 			if (a == 0) a = int.Parse(equation[1].Value);

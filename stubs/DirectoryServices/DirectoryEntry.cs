@@ -55,13 +55,23 @@ namespace System.DirectoryServices
 			}
 		}
 
+		/// <summary>
+		/// The entry's element; a path that is not in the metabase throws, as a bind does.
+		/// </summary>
 		private XmlElement BoundElement
 		{
 			get
 			{
-				RefreshCache();
-				return Element;
+				XmlElement element = Element;
+				if (element == null)
+					throw NotInMetabase(_path);
+				return element;
 			}
+		}
+
+		internal static COMException NotInMetabase(string path)
+		{
+			return new COMException("The path " + path + " is not in the metabase.", unchecked((int) 0x80070003));
 		}
 
 		internal static XmlElement FindChild(XmlElement parent, string name)
@@ -81,12 +91,20 @@ namespace System.DirectoryServices
 
 		public string Name
 		{
-			get { return BoundElement == Metabase.DocumentElement ? "W3SVC" : BoundElement.GetAttribute("name"); }
+			get
+			{
+				XmlElement element = BoundElement;
+				return element == Metabase.DocumentElement ? "W3SVC" : element.GetAttribute("name");
+			}
 		}
 
 		public string SchemaClassName
 		{
-			get { return BoundElement == Metabase.DocumentElement ? "IIsWebService" : BoundElement.GetAttribute("class"); }
+			get
+			{
+				XmlElement element = BoundElement;
+				return element == Metabase.DocumentElement ? "IIsWebService" : element.GetAttribute("class");
+			}
 		}
 
 		public DirectoryEntry Parent
@@ -121,7 +139,7 @@ namespace System.DirectoryServices
 		public void RefreshCache()
 		{
 			if (Element == null)
-				throw new COMException("The path " + _path + " is not in the metabase.", unchecked((int) 0x80070003));
+				throw NotInMetabase(_path);
 		}
 
 		/// <summary>
@@ -202,7 +220,7 @@ namespace System.DirectoryServices
 		public DirectoryEntry Find(string name)
 		{
 			if (DirectoryEntry.FindChild(_element, name) == null)
-				throw new COMException("The entry " + name + " is not in the metabase.", unchecked((int) 0x80070003));
+				throw DirectoryEntry.NotInMetabase(_parent.Path + "/" + name);
 			return new DirectoryEntry(_parent.Path + "/" + name);
 		}
 
