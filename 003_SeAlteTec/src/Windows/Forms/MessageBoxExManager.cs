@@ -5,25 +5,20 @@ using System.Windows.Forms;
 namespace Se.AlteTec.Windows.Forms
 {
 	/// <summary>
-	/// Creates message boxes, and keeps those that are given a name.
+	/// Creates message boxes.
 	/// </summary>
 	public class MessageBoxExManager
 	{
-		private static readonly Hashtable MessageBoxes = new Hashtable();
-
 		private MessageBoxExManager()
 		{
 		}
 
 		/// <summary>
-		/// A new message box; a named one replaces any earlier box of that name.
+		/// A new message box; nothing looks a box up by its name.
 		/// </summary>
 		public static MessageBoxEx CreateMessageBox(string name)
 		{
-			MessageBoxEx messageBox = new MessageBoxEx();
-			if (name != null)
-				MessageBoxes[name] = messageBox;
-			return messageBox;
+			return new MessageBoxEx();
 		}
 	}
 
