@@ -1,8 +1,11 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Xml;
 using Se.AlteTec;
+using Se.AlteTec.Data;
 using Se.AlteTec.Drawing;
 using Se.AlteTec.Installation;
 using Se.AlteTec.License;
@@ -22,6 +25,38 @@ namespace Tests
 			StringTokenizer tokenizer = new StringTokenizer("a,'b,c',(d,[e,f])", ",");
 			tokenizer.GroupingTokens = GroupTokenList.DefaultGroupTokens;
 			Assert.Equal(new[] { "a", "'b,c'", "(d,[e,f])" }, tokenizer.Split());
+			Assert.Equal(6, new StringTokenizer("a,b,a,b", ",").IndexOf("b", 4));
+
+			// A group splits its own text only, with the delimiters of its tokenizer.
+			StringTokenizer nested = new StringTokenizer("a;(b,c);d", "[;,]");
+			nested.TreatDelimitersAsRegularExpressions = true;
+			nested.GroupingTokens.Add("(", ")");
+			Assert.Equal(new[] { "a", "(b,c)", "d" }, nested.Split());
+			Assert.Equal(new[] { "b", "c" }, nested.Groups[0].Split());
+
+			// A clone keeps its settings and follows the grouping rules added to it.
+			StringTokenizer clone = (StringTokenizer) new StringTokenizer("a,(b,c)", ",").Clone();
+			Assert.Equal(new[] { "a", "(b", "c)" }, clone.Split());
+			clone.GroupingTokens.Add("(", ")");
+			Assert.Equal(new[] { "a", "(b,c)" }, clone.Split());
+			StringTokenizer unclosed = new StringTokenizer("a,(b", ",");
+			unclosed.GroupingTokens.Add("(", ")");
+			unclosed.IgnoreMismatchingTokens = true;
+			Assert.Equal(new[] { "a", "(b" }, ((StringTokenizer) unclosed.Clone()).Split());
+		}
+
+		[Fact]
+		public void StringUtilSplitsFindsAndCapitalizes()
+		{
+			Assert.Equal(new[] { "a", "b", "c" }, StringUtil.Split("a.b.c", "."));
+			Assert.Equal(new[] { "a", "b" }, StringUtil.Split("a|b", "|"));
+			string found;
+			Assert.Equal("keep  rest", StringUtil.FindText("keep [a] rest", "[", "]", true, out found));
+			Assert.Equal("a", found);
+			StringUtil.FindText("--BEGIN PreInstallation\nselect 1\n--END PreInstallation", "--BEGIN PreInstallation", "--END", true, out found);
+			Assert.Equal("select 1\n", found);
+			Assert.Equal("Big title 2", StringUtil.Capitalize("BIG TITLE 2"));
+			Assert.Matches("^[0-9a-f]{30}$", StringUtil.GetMD5Hash("ab", 30));
 		}
 
 		[Fact]
@@ -36,6 +71,10 @@ namespace Tests
 			p.Remove("flag");
 			Assert.Equal("a=2&b=x%2by+z", p.ToString());
 			Assert.Equal(p.ToString(), new ParameterString(p.ToString()).ToString());
+
+			VirtualUrl url = new VirtualUrl("http://localhost/a%3Fb/c");
+			url.Query = p.ToString();
+			Assert.Equal("http://localhost/a%3Fb/c?a=2&b=x%2by+z", url.ToString());
 		}
 
 		[Fact]
@@ -48,6 +87,39 @@ namespace Tests
 			HashtableString again = HashtableString.Parse(h.ToString(":", ";"), ":", ";");
 			Assert.Equal(2, again.Count);
 			Assert.Equal("red", again["color"]);
+			Assert.Equal("12", BindEvaluator.GetValue("font-size", h));
+		}
+
+		[Fact]
+		public void ColoursPensAndImagesFollowTheirSpecs()
+		{
+			string rest = "red there";
+			Assert.Equal(Color.Red.ToArgb(), ((SolidBrush) ImageUtil.ParseBrush(ref rest)).Color.ToArgb());
+			Assert.Equal("there", rest);
+			rest = "2 dash";
+			Pen pen = ImageUtil.ParsePen(ref rest);
+			Assert.Equal(2f, pen.Width);
+			Assert.Equal(System.Drawing.Drawing2D.DashStyle.Dash, pen.DashStyle);
+			Assert.Null(rest);
+
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("sv-SE");
+			try
+			{
+				Assert.Equal("1.5,2,3,4.25", ImageUtil.PointToString(new[] { new PointF(1.5f, 2), new PointF(3, 4.25f) }));
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+
+			Bitmap picture = new Bitmap(2, 1);
+			picture.SetPixel(0, 0, Color.Black);
+			picture.SetPixel(1, 0, Color.White);
+			Bitmap gif = GifUtil.MakeTransparentGifImage(picture);
+			Assert.Equal(255, gif.GetPixel(0, 0).A);
+			using (Graphics g = Graphics.FromImage(new Bitmap(10, 10)))
+				Assert.Equal("", FontUtil.CreateFittingTextString("", SystemFonts.DefaultFont, g, 100, "..."));
 		}
 
 		[Fact]

@@ -60,12 +60,13 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Sends a request; the answer is "status\nheaders\n\nbody". A post is sent when form is set.
+		/// Sends a request; the answer is "status\nheaders\n\nbody". A post is sent when form is set,
+		/// and headers are more request headers (name, value, ...).
 		/// </summary>
-		public string Request(string page, string query, string cookie, string form)
+		public string Request(string page, string query, string cookie, string form, params string[] headers)
 		{
 			StringWriter output = new StringWriter();
-			Worker worker = new Worker(page, query, output, cookie, form);
+			Worker worker = new Worker(page, query, output, cookie, form, headers);
 			HttpRuntime.ProcessRequest(worker);
 			worker.Done.WaitOne(60000);
 			return worker.Status + "\n" + worker.Headers + "\n" + output;
@@ -79,13 +80,19 @@ namespace Tests
 			private readonly string _page;
 			private readonly string _cookie;
 			private readonly byte[] _form;
+			private readonly string[][] _headers;
 
-			public Worker(string page, string query, TextWriter output, string cookie, string form) : base(page, query, output)
+			public Worker(string page, string query, TextWriter output, string cookie, string form, string[] headers) : base(page, query, output)
 			{
 				_page = page;
 				_cookie = cookie;
 				_form = form == null ? null : Encoding.UTF8.GetBytes(form);
+				_headers = new string[headers.Length / 2][];
+				for (int i = 0; i < _headers.Length; i++)
+					_headers[i] = new[] { headers[2 * i], headers[2 * i + 1] };
 			}
+
+			public override string[][] GetUnknownRequestHeaders() { return _headers; }
 
 			public override string GetUriPath() { return "/" + _page; }
 			public override string GetFilePath() { return "/" + _page; }

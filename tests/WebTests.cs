@@ -56,7 +56,13 @@ namespace Tests
 		[Fact]
 		public void OlderModuleEncodesThroughTheSameFilter()
 		{
-			SiteHost site = SiteHost.Create(new Dictionary<string, string> { { "EmailEncoder.Core.EmailEncoderModule, EmailEncoder", "Se.AlteTec.Web.EmailEncoderModule, EmailEncoder" } });
+			SiteHost site = SiteHost.Create(new Dictionary<string, string>
+				{
+					{ "EmailEncoder.Core.EmailEncoderModule, EmailEncoder", "Se.AlteTec.Web.EmailEncoderModule, EmailEncoder" },
+					// its own settings, in which "ansi" names the system's code page
+					{ "<configSections>", "<configSections><sectionGroup name=\"se.alteTec.web\"><section name=\"emailEncoderModule\" type=\"System.Configuration.NameValueSectionHandler, System\" /></sectionGroup>" },
+					{ "</configuration>", "<se.alteTec.web><emailEncoderModule><add key=\"ContentEncoding\" value=\"ansi\" /></emailEncoderModule></se.alteTec.web></configuration>" }
+				});
 			string page = site.Request("Default.aspx", "", null, null);
 			Assert.Contains("in...@example.com", page);
 			Assert.StartsWith("mailto:support@example.com?subject=", DecryptFirstLink(page));
@@ -139,6 +145,14 @@ namespace Tests
 
 			string bytes = Filter("Mail\u00e5"); // a trailing script is added when the page had no </head>
 			Assert.StartsWith("Mail\u00e5", bytes);
+
+			MemoryStream tagged = new MemoryStream();
+			HttpDocumentTaggerFilter tagger = new HttpDocumentTaggerFilter(tagged, new UTF8Encoding(false), null, "<!--t-->", HtmlDocumentPosition.BeforeBodyEnd);
+			byte[] page = Encoding.UTF8.GetBytes("<body>\u00e5</body>");
+			tagger.Write(page, 0, 7);
+			tagger.Write(page, 7, page.Length - 7);
+			tagger.Close();
+			Assert.Equal("<body>\u00e5<!--t--></body>", Encoding.UTF8.GetString(tagged.ToArray()));
 		}
 
 		[Fact]
@@ -184,7 +198,8 @@ namespace Tests
 		[Fact]
 		public void EmbedHandlerDrawsImagesAndLeadsLinksOn()
 		{
-			Visitor visitor = new Visitor(SiteHost.Create(new Dictionary<string, string> { { "EmailEncoderMode", "TextAndImage" } }));
+			SiteHost site = SiteHost.Create(new Dictionary<string, string> { { "EmailEncoderMode", "TextAndImage" } });
+			Visitor visitor = new Visitor(site);
 			string page = visitor.Request("Default.aspx");
 			string image = visitor.Request(Regex.Match(page, "<img class=\"emailEncoderImage\" src=\"([^\"]*)\"").Groups[1].Value);
 			Assert.StartsWith("200\n", image);
@@ -193,6 +208,12 @@ namespace Tests
 			Assert.StartsWith("302\n", link);
 			Assert.Matches("Location: /EmailEncoder/EmailProtector.aspx\\?s=[^&]+&e=", link);
 			Assert.StartsWith("404\n", visitor.Request("EmailEncoderEmbed.aspx?a=System&t=missing.js"));
+			string script = visitor.Request("EmailEncoderEmbed.aspx?a=Tests&t=Tests.Embedded.js");
+			Assert.StartsWith("200\n", script);
+			Assert.Equal("var greeting = 'Hej på dig';", new JScriptEncoder(Encoding.UTF8).Decrypt(Regex.Match(script, "\\('([0-9a-f]+)'\\)").Groups[1].Value));
+			// A command header calls only the library's own methods.
+			string command = site.Request("EmailEncoderEmbed.aspx", "", null, null, "TYPE", "System.DateTime, mscorlib", "COMMAND", "get_Now");
+			Assert.Contains("Method named get_Now was not found", command);
 
 			visitor = new Visitor(SiteHost.Create(new Dictionary<string, string> { { "EmailProtectorType", "EmailEncoder.Core.EmailProtector.DefaultProtector, EmailEncoder" } }));
 			page = visitor.Request("Default.aspx");

@@ -75,7 +75,7 @@ namespace Se.AlteTec {
 			{
 				rand.GetBytes(buffer);
 				key = buffer[0];
-			} while (key < 49 || key >= 122 || !Char.IsLetterOrDigit((char)key));
+			} while (key < 48 || key > 122 || !Char.IsLetterOrDigit((char)key));
 			return (char)key;
 		}
 
@@ -158,9 +158,12 @@ namespace Se.AlteTec {
 				// begin after delimiters or line break..
 				if (startAfterNewLine)
 				{
-					// IndexOf returns -1 when no newline follows, so the +1 falls back to index 0;
-					// with a two-char newline the +1 lands on the '\n' of "\r\n".
-					startIndex = source.IndexOf(Environment.NewLine, startIndex)+1;
+					// When no newline follows, the text begins right after the delimiter.
+					int newLineIndex = source.IndexOf(Environment.NewLine, startIndex);
+					if (newLineIndex > -1)
+					{
+						startIndex = newLineIndex + Environment.NewLine.Length;
+					}
 				}
 				int endIndex = source.IndexOf(endDelimiter, startIndex);
 				// An end delimiter directly after the start position yields no match, so an empty
@@ -182,7 +185,7 @@ namespace Se.AlteTec {
 						// skip to first new ine after delimiter
 						if (startAfterNewLine)
 						{
-							int ntestIndex = source.IndexOf(Environment.NewLine, startIndex) + 1;
+							int ntestIndex = source.IndexOf(Environment.NewLine, startIndex) + Environment.NewLine.Length;
 							// Only skips forward when a newline actually follows; otherwise the
 							// remainder starts right after the end delimiter.
 							if (ntestIndex > startIndex)
@@ -242,10 +245,8 @@ namespace Se.AlteTec {
 			{
 				if (pattern.Length>0)
 					pattern += "|";
-				// Only backslashes and round parentheses are escaped; other regex metacharacters
-				// in a delimiter still act as pattern syntax.
-				delim = Regex.Replace(delimiters[len], "\\\\", "\\\\");
-				delim = Regex.Replace(delim, "([\\(\\)])", "\\$1");
+				// Every regex metacharacter in a delimiter is escaped, so it matches as plain text.
+				delim = Regex.Escape(delimiters[len]);
 				pattern = pattern + "(?:" + delim + ")";
 			}
 			// Wrapping in one capturing group makes Regex.Split put each matched delimiter into
@@ -469,9 +470,8 @@ namespace Se.AlteTec {
 				{
 					break;
 				}
-				// "{0:x}" has no zero padding, so bytes below 16 add one char and the result can
-				// be shorter than maxCharacters.
-				buf.AppendFormat("{0:x}", data[i]);
+				// Two hex digits a byte, so a byte below 16 keeps its leading zero.
+				buf.AppendFormat("{0:x2}", data[i]);
 			}
 			return buf.ToString();
 		}
@@ -717,7 +717,7 @@ namespace Se.AlteTec {
 				{
 					lastMode = mode;
 				}
-				else if (lastMode != mode)
+				else if (mode != CharacterCaseModes.None && lastMode != mode)
 				{
 					return CharacterCaseModes.Mixed;
 				}

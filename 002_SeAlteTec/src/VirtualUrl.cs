@@ -149,9 +149,9 @@ namespace Se.AlteTec
 					{
 						query = "?" + query;
 					}
-					// Same rebuild as for the path; a null or empty query removes the query part
-					// entirely.
-					AbsoluteUri = new Uri(NonPathPart + LocalPath + query);
+					// Same rebuild as for the path, from the path as it stands escaped; a null or
+					// empty query removes the query part entirely.
+					AbsoluteUri = new Uri(NonPathPart + AbsoluteUri.AbsolutePath + query);
 					return;
 				}
 				_query = value;

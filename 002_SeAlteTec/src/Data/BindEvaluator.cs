@@ -288,7 +288,7 @@ namespace Se.AlteTec.Data
 
 		/// <summary>
 		/// Resolves the first dotted segment as a property. For a HashtableString the segment is
-		/// used as a key and returned directly, so no further path is followed.
+		/// used as a key and its value is the result, so no further path is followed.
 		/// </summary>
 		private string GetValuePropertyMatchEvaulator(Match m)
 		{
@@ -299,7 +299,10 @@ namespace Se.AlteTec.Data
 				return "[BindDataString:No Data Bound]";
 
 			if (_dataObject is HashtableString)
-				return ((HashtableString)_dataObject)[text];
+			{
+				_value = ((HashtableString)_dataObject)[text];
+				return "";
+			}
 			PropertyInfo p = _dataObject.GetType().GetProperty(text);
 			if (p == null)
 				return "[BindDataString:Property " + text + " not found]";

@@ -148,13 +148,13 @@ namespace Se.AlteTec.Drawing
 			do
 			{
 				drawString = text;
-				// Once every character is gone, the first character is kept so that at least
-				// something is drawn.
-				if (drawString.Length == 0) 
+				// Once every character is gone, the first character alone is tried. The string
+				// is measured as it is drawn, appendix included.
+				if (drawString.Length == 0 && originalString.Length > 0) 
 					drawString = "" + originalString[0];
 				else if (isTruncated)
 					drawString += appendix;
-				if (g.MeasureString(text, font).Width <= maxLength)
+				if (g.MeasureString(drawString, font).Width <= maxLength)
 					break;
 				if (text.Length == 0)
 				{

@@ -41,14 +41,13 @@ namespace Se.AlteTec.Drawing
 		/// </summary>
 		public static Bitmap MakeTransparentGifImage(Bitmap img, Color transparentColor)
 		{
+			MemoryStream ms = null;
 			if (img.PixelFormat != PixelFormat.Format8bppIndexed)
 			{//convert to indexed color image
-				MemoryStream ms = new MemoryStream();
+				ms = new MemoryStream();
 				img.Save(ms, ImageFormat.Gif);
 				img.Dispose();
 				img = new Bitmap(ms);
-				ms.Close();
-				ms = null;
 			}
 
 			Bitmap newbmp = new Bitmap(
@@ -66,7 +65,8 @@ namespace Se.AlteTec.Drawing
 					if (indexOfTransparent == -1)
 						indexOfTransparent = index;
 				}
-				else if (transparentColor.R == c.R
+				else if (!transparentColor.Equals(Color.Empty)
+					&& transparentColor.R == c.R
 					&& transparentColor.G == c.G
 					&& transparentColor.B == c.B
 					)
@@ -115,6 +115,9 @@ namespace Se.AlteTec.Drawing
 			img.UnlockBits(srcBits);
 			newbmp.UnlockBits(dstBits);
 			img.Dispose();
+			// the bitmap read from ms needed it until now
+			if (ms != null)
+				ms.Close();
 			img = newbmp;
 			return img;
 		}
@@ -165,6 +168,8 @@ namespace Se.AlteTec.Drawing
 				);
 
 			g.Dispose();
+			backBrush.Dispose();
+			brush.Dispose();
 
 			img = ImageUtil.RemoveEdge(img, backgroundColor);
 

@@ -57,16 +57,23 @@ namespace Se.AlteTec.Drawing {
 		public static bool ResizeImage(string srcFile, string dstFile, int width, int height, bool restrainProportions) {
 			// Any failure in loading, resizing or saving is swallowed and reported only as a false
 			// return.
+			Image srcImg = null;
+			Image dstImg = null;
 			try {
-				Image srcImg = Image.FromFile(srcFile);
-				Image dstImg = ResizeImage(srcImg, width, height, restrainProportions);
+				srcImg = Image.FromFile(srcFile);
+				dstImg = ResizeImage(srcImg, width, height, restrainProportions);
 				// Saves in the source file's format. When the size already matches, dstImg is the
-				// very same object as srcImg, so it is disposed twice.
+				// very same object as srcImg.
 				dstImg.Save(dstFile, srcImg.RawFormat);
-				dstImg.Dispose();
-				srcImg.Dispose();
 				return true;
 			} catch (Exception) {
+			} finally {
+				if (dstImg != null && dstImg != srcImg) {
+					dstImg.Dispose();
+				}
+				if (srcImg != null) {
+					srcImg.Dispose();
+				}
 			}
 
 			return false;
@@ -105,11 +112,10 @@ namespace Se.AlteTec.Drawing {
 				double idealRatio = srcW / srcH;
 				double newRatio = width / (double)height;
 				if (idealRatio > newRatio) {
-					// Truncates toward zero; a very wide source can yield height 0, which Bitmap
-					// rejects.
-					height = (int)((width / srcW) * srcH);
+					// Truncates toward zero, but keeps at least one pixel, as Bitmap rejects 0.
+					height = Math.Max(1, (int)((width / srcW) * srcH));
 				} else {
-					width = (int)((height / srcH) * srcW);
+					width = Math.Max(1, (int)((height / srcH) * srcW));
 				}
 			}
 
@@ -288,8 +294,11 @@ namespace Se.AlteTec.Drawing {
 					return Color.FromArgb(r, g, b);
 				}
 
-				// Try Named Color
-				return Color.FromName(col);
+				// Try Named Color; an unknown name is no colour
+				Color named = Color.FromName(col);
+				if (named.IsKnownColor) {
+					return named;
+				}
 			} catch (Exception e) {
 				string devnull = e.Message;
 			}
@@ -333,7 +342,7 @@ namespace Se.AlteTec.Drawing {
 				// This also matches "." alone, on which Single.Parse throws.
 				if (Regex.IsMatch(a, @"^\d*\.?\d*$")) {
 					size = Single.Parse(a, SimpleNumberFormatInfo);
-				} else if (Regex.IsMatch(a, @"^solid|dash|dot|dashdot|dashdotdot$", RegexOptions.IgnoreCase)) {
+				} else if (Regex.IsMatch(a, @"^(solid|dash|dot|dashdot|dashdotdot)$", RegexOptions.IgnoreCase)) {
 					style = ParseDashStyle(a);
 				} else {
 					if (datapost != null) {
@@ -343,7 +352,8 @@ namespace Se.AlteTec.Drawing {
 				}
 			}
 
-			Brush b = ParseBrush(ref datapost);
+			// With no colour token the pen, like the brush, is built from Color.Empty.
+			Brush b = ParseBrush(ref datapost) ?? new SolidBrush(Color.Empty);
 			// On return, data holds only the words that neither the pen nor the brush used, or
 			// null if all were used.
 			data = datapost;
@@ -466,9 +476,8 @@ namespace Se.AlteTec.Drawing {
 		}
 
 		public static string PointToString(PointF point) {
-			// Uses the current culture, so decimals may be written with a comma, which clashes
-			// with the comma separator.
-			return point.X + "," + point.Y;
+			// Decimals are written with a point, so they never clash with the comma separator.
+			return point.X.ToString(SimpleNumberFormatInfo) + "," + point.Y.ToString(SimpleNumberFormatInfo);
 		}
 
 		public static PointF Offset(PointF src, PointF offset) {

@@ -46,11 +46,15 @@ namespace Se.AlteTec.Reflection
 		{
 			ParameterInfo[] parameters = method.GetParameters();
 			string returnType = "void";
+			// GetParameters leaves out the return value, which only a MethodInfo has.
+			MethodInfo methodInfo = method as MethodInfo;
+			if (methodInfo != null && methodInfo.ReturnType != typeof (void))
+			{
+				returnType = methodInfo.ReturnType.Name;
+			}
 			StringBuilder parameterTypes = new StringBuilder();
 			foreach (ParameterInfo parameter in parameters)
 			{
-				// Parameters from GetParameters normally exclude the return value, so returnType
-				// will usually stay "void" even for methods that return a value.
 				if (parameter.IsRetval)
 				{
 					returnType = parameter.ParameterType.Name;
@@ -80,6 +84,10 @@ namespace Se.AlteTec.Reflection
 		public static string GetCalleeTypeMethodFullName()
 		{
 			StackFrame callingFrame = GetCalleeTypeFrame();
+			if (callingFrame == null)
+			{
+				return null;
+			}
 			MethodBase method = callingFrame.GetMethod();
 
 			return GetMethodFullName(method);
@@ -119,6 +127,10 @@ namespace Se.AlteTec.Reflection
 		public static Type GetCalleeType()
 		{
 			StackFrame callingFrame = GetCalleeTypeFrame();
+			if (callingFrame == null)
+			{
+				return null;
+			}
 			MethodBase callingMethod = callingFrame.GetMethod();
 			Type callingType = callingMethod.ReflectedType;
 			return callingType;
@@ -247,13 +259,12 @@ namespace Se.AlteTec.Reflection
 				{
 					throw new ArgumentException("You can only get attribute types that inherits the System.Attribute class");
 				}
-				// The "as" cast gives null if the runtime returns an object[] that is not typed as
-				// Attribute[].
+				// Asked for by attribute type, the runtime returns an array typed as that type.
 				attributes = memberInfo.GetCustomAttributes(attributeType, inherit) as Attribute[];
 			}
 			else
 			{
-				attributes = memberInfo.GetCustomAttributes(inherit) as Attribute[];
+				attributes = memberInfo.GetCustomAttributes(typeof (Attribute), inherit) as Attribute[];
 			}
 			return attributes;
 		}

@@ -194,9 +194,10 @@ namespace Se.AlteTec.Text
         protected void CopyFieldsToClone(StringTokenizer clone)
         {
             // The grouping-token list is cloned first, so that the cloned tokens reference the
-            // clone's own GroupToken instances; this throws if no grouping list was ever created.
-            clone._groupingTokens = this._groupingTokens.Clone(null);
+            // clone's own GroupToken instances; the setter attaches the change handler.
+            clone.GroupingTokens = this.GroupingTokens.Clone(null);
             clone._groupOptions = this._groupOptions;
+            clone._ignoreMismatchingTokens = this._ignoreMismatchingTokens;
             this.CopyFieldsToClone(clone, clone._groupingTokens);
         }
 

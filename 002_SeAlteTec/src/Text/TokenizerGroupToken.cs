@@ -114,9 +114,8 @@ namespace Se.AlteTec.Text
                 }
                 if (getDelimiter)
                 {
-                    // Index is already below Count here, so this branch cannot be taken; a
-                    // delimiter index of Count - 1 reaches ParsedTokens past its end.
-                    if (index == Count)
+                    // There is one delimiter fewer than pieces, so the last index has none.
+                    if (index == Count - 1)
                     {
                         return null;
                     }
@@ -125,10 +124,9 @@ namespace Se.AlteTec.Text
                 else
                 {
                     // Piece i runs from the end of delimiter i - 1 to the start of delimiter i.
-                    // The first piece starts at 0 and the last ends at Source.Length, not at this
-                    // group's own bounds.
-                    int startSubstring = 0;
-                    int endSubstring = Source.Length;
+                    // The first piece starts and the last ends at this group's inner bounds.
+                    int startSubstring = InnerIndex;
+                    int endSubstring = InnerEndIndex;
                     if (index > 0)
                     {
                         startSubstring = ParsedTokens[index - 1].EndIndex;
@@ -504,9 +502,9 @@ namespace Se.AlteTec.Text
             {
                 throw new ArgumentException("TokenizerGroupToken and StringTokenizer can not be collected from different sources");
             }
-            // The delimiter array is shared with the parent, not copied, and
-            // TreatDelimitersAsRegularExpressions is not copied.
+            // The delimiter array is shared with the parent, not copied.
             _delimiters = parentToken._delimiters;
+            _treatDelimitersAsRegularExpressions = parentToken._treatDelimitersAsRegularExpressions;
             _delimiterOptions = parentToken._delimiterOptions;
             _includeWhiteSpaceInDelimiters = parentToken._includeWhiteSpaceInDelimiters;
         }
@@ -519,9 +517,8 @@ namespace Se.AlteTec.Text
         /// Range is 0 - (Count -2) </exception>
         public int GetIndexOfDelimiter(int index)
         {
-            // The accepted range runs up to Count, while ParsedTokens holds only Count - 1
-            // entries.
-            if (index < 0 || index > Count)
+            // ParsedTokens holds Count - 1 entries.
+            if (index < 0 || index > Count - 2)
             {
                 throw new ArgumentOutOfRangeException("Index " + index + " is out of range (0-" + (Count - 2) + ")");
             }
@@ -542,9 +539,8 @@ namespace Se.AlteTec.Text
             }
             if (index == 0)
             {
-                // Returns 0 rather than this group's Index, so positions are in source coordinates
-                // only when the group starts at 0.
-                return 0;
+                // The first token starts where this group's inner text starts.
+                return InnerIndex;
             }
             else
             {
@@ -588,8 +584,8 @@ namespace Se.AlteTec.Text
                 regex = @"\s*" + regex + @"\s*";
             }
 
-            // Matches run over the whole Source, not just this group's inner text.
-            MatchCollection matches = Regex.Matches(Source, regex, DelimiterOptions);
+            // Matches run over this group's inner text only, in source coordinates.
+            MatchCollection matches = new Regex(regex, DelimiterOptions).Matches(Source.Substring(0, InnerEndIndex), InnerIndex);
             TokenizerTokenList parsedTokens = ParseMatches(matches,null);
             if (Groups.Count > 0)
             {
@@ -694,16 +690,14 @@ namespace Se.AlteTec.Text
 
         public int IndexOf(string value, int startIndex, int count, bool searchInGroupTokens)
         {
-            int firstStartIndex = startIndex;
             // The count argument is used as an absolute end position in Source, not as a length.
             int maximumIndex = count;
 
             do
             {
-                // The remaining length is measured from startIndex plus the original start.
-                // Example: startIndex 3 and maximumIndex 20 gives 14 on the first pass, so the
-                // first startIndex characters at the end of the range are not searched.
-                count = maximumIndex - (startIndex + firstStartIndex);
+                // The remaining length runs from startIndex to the end position. Example:
+                // startIndex 3 and maximumIndex 20 gives 17 on the first pass.
+                count = maximumIndex - startIndex;
                 int matchIndex = Source.IndexOf(value, startIndex, count);
                 if (matchIndex < 0)
                 {

@@ -519,15 +519,14 @@ namespace Se.AlteTec.Text
 
         #endregion 
 
-        protected override void OnClearComplete()
+        protected override void OnClear()
         {
-            // By the time this runs the list is already empty, so the loop finds no tokens to
-            // detach.
+            // Runs before the list is emptied, so every token is still there to detach.
             foreach (TokenizerGroupToken token in this)
             {
                 token._parentList = null;
             }
-            base.OnClearComplete();
+            base.OnClear();
         }
 
         protected override void OnInsertComplete(int index, object value)

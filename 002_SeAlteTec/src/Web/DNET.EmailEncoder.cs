@@ -589,10 +589,14 @@ namespace Se.AlteTec.Web
             {
                 if (_logFileName == null)
                 {
-                    // No try here, so a missing config section throws from the first logging call.
+                    // A missing config section leaves the log file unset, as for the other settings.
                     // A relative path is joined to the mapped application base path as plain text,
                     // with no separator added.
-                    _logFileName = Config["LogFile"];
+                    try
+                    {
+                        _logFileName = Config["LogFile"];
+                    }
+                    catch{}
                     if (_logFileName != null &&
                          _logFileName.Length > 0 &&
                             !Path.IsPathRooted(_logFileName))
@@ -683,11 +687,11 @@ namespace Se.AlteTec.Web
 			// in Context.Items makes only the first call install filters.
 			HttpApplication application = (HttpApplication)source;
             Encoding enc = application.Context.Response.ContentEncoding;
-            // ContentEncoding from config overrides the response encoding; Encoding.GetEncoding
-            // throws for a name it does not know, so a bad config value fails every request that
-            // reaches here.
+            // ContentEncoding from config overrides the response encoding; "ansi" is the system's
+            // ANSI code page. Encoding.GetEncoding throws for a name it does not know, so a bad
+            // config value fails every request that reaches here.
             if (ContentEncoding != null)
-                enc = Encoding.GetEncoding(ContentEncoding); // convert back to encoding.
+                enc = ContentEncoding.ToLower() == "ansi" ? Encoding.Default : Encoding.GetEncoding(ContentEncoding); // convert back to encoding.
             // A UTF-8 encoding that emits a byte order mark is swapped for one without, so the
             // filters never write a BOM into the middle of the HTML stream.
             if (enc.GetPreamble() != null && enc.GetPreamble().Length > 0
@@ -838,11 +842,14 @@ namespace Se.AlteTec.Web
             if (!LoggingEnabled)
             {
                 // Keeps at most the 10 newest entries in memory; older ones are dropped first.
-                // Access to this queue is not locked, unlike the file write below.
-                if (_lastLogEntries == null) _lastLogEntries = new System.Collections.Queue(10);
-                while (_lastLogEntries.Count >= 10)
-                    _lastLogEntries.Dequeue();
-                _lastLogEntries.Enqueue(logText.ToString());
+                // The queue is locked like the file write below.
+                lock (_logExceptionLock)
+                {
+                    if (_lastLogEntries == null) _lastLogEntries = new System.Collections.Queue(10);
+                    while (_lastLogEntries.Count >= 10)
+                        _lastLogEntries.Dequeue();
+                    _lastLogEntries.Enqueue(logText.ToString());
+                }
                 return;
             }
             // Serializes appends from concurrent requests so entries from different threads do not

@@ -202,7 +202,7 @@ namespace Se.AlteTec.Web
 					br.Close();
 					ms.Flush();
 					byte[] strBytes = ms.ToArray();
-					ASCIIEncoding enc = new ASCIIEncoding();
+					UTF8Encoding enc = new UTF8Encoding();
 					script = enc.GetString(strBytes);
 					ms.Close();
 					if (CompressScript)
@@ -266,7 +266,7 @@ namespace Se.AlteTec.Web
 					type = "text/css";
 					break;
 				case "js":
-					type = "text/html";
+					type = "text/javascript";
 					break;
 				case "html" :
 				case "htm":
@@ -287,7 +287,7 @@ namespace Se.AlteTec.Web
 				embedPath = EmbeddedHandler.DEFAULT_EMBED_PATH;
 			}
 
-			string url = embedPath + "?e=" + externalImage;
+			string url = embedPath + "?e=" + HttpUtility.UrlEncode(externalImage);
 			if (width > 0)
 			{
 				url += "&width=" + width;
@@ -392,7 +392,7 @@ namespace Se.AlteTec.Web
 							case EmbeddedTypes.JavaScript:
 								string js = GetScript(typeName, asm);
 								// Add the script as text
-								response.AppendHeader("Content-Length", "" + js.Length);
+								response.AppendHeader("Content-Length", "" + response.ContentEncoding.GetByteCount(js));
 								response.Write(js);
 								break;
 
@@ -471,6 +471,7 @@ namespace Se.AlteTec.Web
 					{
 						Bitmap textImage = GifUtil.GetTextImage(text,this.TextFont,this.ForegroundColor,this.BackgroundColor, this.BackgroundColor);
 						textImage.Save(tempFile.FullName, System.Drawing.Imaging.ImageFormat.Gif);
+						textImage.Dispose();
 						tempFile.Refresh();
 					}
 	
@@ -509,6 +510,11 @@ namespace Se.AlteTec.Web
 					}
 				}
 			}
+			catch (System.Threading.ThreadAbortException)
+			{
+				// response.End() of a request already answered
+				throw;
+			}
 			catch (Exception)
 			{
 				response.Clear();
@@ -525,7 +531,8 @@ namespace Se.AlteTec.Web
 			string typeName = context.Request.Headers["TYPE"];
 			string cmdName = context.Request.Headers["COMMAND"];
 
-			if ((typeName == null || cmdName == null) || (typeName.Length == 0 || cmdName.Length == 0))
+			// Commands are answered only to requests from this machine.
+			if ((typeName == null || cmdName == null) || (typeName.Length == 0 || cmdName.Length == 0) || !context.Request.IsLocal)
 			{
 				return false;
 			}
@@ -588,10 +595,10 @@ namespace Se.AlteTec.Web
 
 					// Check if the method exist
 					default:
-						// Find the method by the name from the client
+						// Find the method by the name from the client, among this library's own types only
 						MethodInfo memInfo = type.GetMethod(cmdName, BindingFlags.Public | BindingFlags.Static);
 						// See if it exist
-						if (memInfo == null)
+						if (memInfo == null || type.Assembly != typeof(EmbeddedHandler).Assembly)
 						{
 							// Ouch, failed.
 							// ERROR: METHOD Not found
@@ -640,7 +647,14 @@ namespace Se.AlteTec.Web
 			{
 				if(file.LastWriteTime < clearDate)
 				{
-					file.Delete();
+					try
+					{
+						file.Delete();
+					}
+					catch (IOException)
+					{
+						// still open in another request, deleted at a later clearing
+					}
 				}
 			}
 		}

@@ -19,6 +19,8 @@ namespace Se.AlteTec.Web
 		//contains htmloutput
 		private StringBuilder str = new StringBuilder();
 		private Encoding encoding = new System.Text.UTF8Encoding();
+		// keeps the bytes of a character that a Write call cut, for the next call
+		private Decoder decoder;
 
 		private HtmlDocumentPosition TagPosition;
 		private string TagText = null;
@@ -36,6 +38,7 @@ namespace Se.AlteTec.Web
 		public HttpDocumentTaggerFilter(Stream baseStream,Encoding encoding,HttpServerUtility server, string text, HtmlDocumentPosition position):base(baseStream)
 		{
 			this.encoding = encoding;
+			this.decoder = encoding.GetDecoder();
 			this.server=server;
 			s_stream = new StreamWriter(baseStream, encoding);
 			this.TagPosition = position;
@@ -54,8 +57,8 @@ namespace Se.AlteTec.Web
 		/// <param name="count"></param>
 		public override  void Write(byte[] buffer, int offset, int count)
 		{
-			String s=encoding.GetString(buffer, offset, count);
-			str.Append(s);
+			char[] chars = new char[decoder.GetCharCount(buffer, offset, count)];
+			str.Append(chars, 0, decoder.GetChars(buffer, offset, count, chars, 0));
 		}
 
 		/// <summary>

@@ -8,17 +8,21 @@ namespace Se.AlteTec.Web.UI {
                 // The document is static and shared by every page and request. It is built once
                 // from all *.xml files in the language directory, merged in the order GetFiles
                 // returns them. With no existing directory it stays an empty document.
-                if (_languageDocument == null) {
-                    _languageDocument = new System.Xml.XmlDocument();
+                // It is shared only once every file is merged, so no request reads a partial
+                // document and a failed load is not kept.
+                System.Xml.XmlDocument languageDocument = _languageDocument;
+                if (languageDocument == null) {
+                    languageDocument = new System.Xml.XmlDocument();
                     if (_languageDirectory != null && _languageDirectory.Exists) {
                         foreach (System.IO.FileInfo languageFile in _languageDirectory.GetFiles("*.xml")) {
                             System.Xml.XmlDocument fileDocument = new System.Xml.XmlDocument();
                             fileDocument.Load(languageFile.FullName);
-                            Se.AlteTec.Xml.XmlUtil.MergeXml(_languageDocument, fileDocument);
+                            Se.AlteTec.Xml.XmlUtil.MergeXml(languageDocument, fileDocument);
                         }
                     }
+                    _languageDocument = languageDocument;
                 }
-                return _languageDocument;
+                return languageDocument;
             }
             set {
                 _languageDocument = value;

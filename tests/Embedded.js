@@ -1,0 +1,1 @@
+var greeting = 'Hej på dig';
