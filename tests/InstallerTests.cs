@@ -27,6 +27,11 @@ namespace Tests
 			Assert.False(config.InstallSettings_SelectCustomDatabase);
 			Assert.Equal("configuration", config.WebConfig.Name);
 			Assert.NotNull(config.WebConfig.SelectSingleNode("system.web/httpModules/add[@type='EmailEncoder.Core.EmailEncoderModule, EmailEncoder']"));
+
+			string saved = Path.GetTempFileName();
+			config.SaveConfiguration(saved);
+			Assert.Equal("EmailEncoder Installation", InstallationConfiguration.LoadConfiguration(saved).Title);
+			Assert.ThrowsAny<Exception>(() => config.SaveConfiguration(Path.Combine(saved, "setupconfig.xml")));
 		}
 
 		[Fact]
@@ -124,10 +129,21 @@ namespace Tests
 				BackgroundWorkerMessage message = (BackgroundWorkerMessage) e;
 				received.Add(message.Title + " " + message.MessageType + " " + message.Success);
 			};
-			worker.RunWorkerCompleted += delegate { done.Set(); };
+			Exception error = null;
+			worker.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs e) { error = e.Error; done.Set(); };
 			worker.RunWorkerAsync();
 			Assert.True(done.WaitOne(10000));
 			Assert.Equal(new[] { "Copy files OperationStarted False", "Copy files OperationDone True" }, received.ToArray());
+			Assert.Null(error);
+
+			// A step that throws ends the work, and the completion tells why.
+			BackgroundWorker failing = new BackgroundWorker();
+			failing.DoWork += delegate { throw new IOException("disk full"); };
+			failing.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs e) { error = e.Error; done.Set(); };
+			done.Reset();
+			failing.RunWorkerAsync();
+			Assert.True(done.WaitOne(10000));
+			Assert.Equal("disk full", error.Message);
 		}
 	}
 }

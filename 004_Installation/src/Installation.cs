@@ -1343,6 +1343,8 @@ namespace Installation
 			catch
 			{
 				EPiServerVirtualComboBox.Text = "";
+				// no folders of the site chosen before
+				EPiServerVirtualComboBox.DataSource = null;
 			}
 		}
 
@@ -1715,7 +1717,8 @@ namespace Installation
 		#region Set Rights
 		private void SetRightsForFolder(string FolderName)
 		{
-			Microsoft.Win32.Security.SecurityUtil.AddAllRightsForSidToFolder("EveryOne", FolderName);
+			// The rights go to the account that ASP.NET runs as under IIS, not to every user.
+			Microsoft.Win32.Security.SecurityUtil.AddAllRightsForSidToFolder("NETWORK SERVICE", FolderName);
 		}
 		#endregion
 
@@ -1995,12 +1998,11 @@ namespace Installation
 					{
 						// A site without web.config is first given the default one embedded in
 						// this assembly, so the settings below have a file to merge into.
-						StreamReader reader = new StreamReader(typeof(Installation).Assembly.GetManifestResourceStream("Installation.defaultWeb.config"),true);
-						string configString = reader.ReadToEnd();
-						reader.Close();
-						StreamWriter writer = File.CreateText(selectedWebFolder.PhysicalPath + "\\web.config");
-						writer.Write(configString);
-						writer.Close();
+						string configString;
+						using (StreamReader reader = new StreamReader(typeof(Installation).Assembly.GetManifestResourceStream("Installation.defaultWeb.config"),true))
+							configString = reader.ReadToEnd();
+						using (StreamWriter writer = File.CreateText(selectedWebFolder.PhysicalPath + "\\web.config"))
+							writer.Write(configString);
 					}
 					catch(Exception exc)
 					{
@@ -2194,9 +2196,12 @@ namespace Installation
 		private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			this.Cursor = Cursors.Arrow;
+			// An error, or an abort through CancelAsync, ends the install before its last step.
+			string result = e.Error != null ? "Installation failed!\n" + e.Error.Message
+				: e.Cancel || BGWorker.CancellationPending ? "Installation aborted!" : "Installation finished!";
 			// DefaultDesktopOnly shows the box on the active desktop, even when the wizard is not
 			// in front.
-			MessageBox.Show("Installation finished!", "", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+			MessageBox.Show(result, "", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
 			// Disposing the worker raises its Disposed event. BGWorker_Disposed, subscribed when
 			// the worker was set up, then turns Next into a Close button.
 			BGWorker.Dispose();

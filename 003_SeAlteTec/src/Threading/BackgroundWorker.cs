@@ -128,15 +128,21 @@ namespace Se.AlteTec.Threading
 		private void StartWorker()
 		{
 			DoWorkEventArgs args = new DoWorkEventArgs();
+			Exception error = null;
 			try
 			{
 				OnDoWork(args);
 			}
+			catch (Exception e)
+			{
+				error = e;
+			}
 			finally
 			{
-                // Raised even if DoWork throws. The exception still propagates on the worker
-                // thread afterwards.
-                OnRunWorkerCompleted(new RunWorkerCompletedEventArgs(args));
+                // Raised even if DoWork throws; the exception is handed on as its Error.
+                RunWorkerCompletedEventArgs completed = new RunWorkerCompletedEventArgs(args);
+                completed.Error = error;
+                OnRunWorkerCompleted(completed);
 			}
 		}
 

@@ -13,5 +13,10 @@ namespace Se.AlteTec.Threading
 			Cancel = args.Cancel;
 			Result = args.Result;
 		}
+
+		/// <summary>
+		/// The exception that ended DoWork, or null when it returned.
+		/// </summary>
+		public System.Exception Error;
 	}
 }

@@ -328,6 +328,7 @@ namespace Installation.Configuration
 			catch (Exception ex)
 			{
                 string fel = ex.Message;
+                throw;
 			}
 		}
 	}
