@@ -193,6 +193,8 @@ namespace Tests
 			ImageUrlBuilder parsed = ImageUrlBuilder.Parse(HttpUtility.HtmlDecode(url.Substring(url.IndexOf('?') + 1)));
 			Assert.Equal(builder.ToUniqueString(), parsed.ToUniqueString());
 			Assert.Equal("iso-8859-1", parsed.Encoding.BodyName);
+			// The handler may also get the URL as it stands in the page, with &amp;.
+			Assert.Equal(builder.ToUniqueString(), ImageUrlBuilder.Parse(url.Substring(url.IndexOf('?') + 1)).ToUniqueString());
 		}
 
 		[Fact]

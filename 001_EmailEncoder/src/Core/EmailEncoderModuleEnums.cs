@@ -83,7 +83,7 @@ namespace EmailEncoder.Core
         /// <summary>
         /// No link (internal use...)
         /// </summary>
-        Unknown = LinkType.Mailto 
+        Unknown
 
     }
 

@@ -127,8 +127,8 @@ namespace EmailEncoder.Core
 
 					if (MUsePerformanceUpgrade3)
 					{
-						mUsePerformanceUpgrade3MailtoExists = s.IndexOf("mailto", StringComparison.InvariantCulture) >= 0;
-						mUsePerformanceUpgrade3CalltoExists = s.IndexOf("callto", StringComparison.InvariantCulture) >= 0;
+						mUsePerformanceUpgrade3MailtoExists = s.IndexOf("mailto", StringComparison.InvariantCultureIgnoreCase) >= 0;
+						mUsePerformanceUpgrade3CalltoExists = s.IndexOf("callto", StringComparison.InvariantCultureIgnoreCase) >= 0;
 						mUsePerformanceUpgrade3AtExists = s.IndexOf('@') >= 0;
 					}
 					if (mUsePerformanceUpgrade3MailtoExists)
@@ -311,7 +311,7 @@ namespace EmailEncoder.Core
 				// Does content contain callto
 				if (s.Length >= 11 && EmailEncoderModule.Config.EmailEncoderMode != EmailEncodeModes.None)
 				{
-					if (!MUsePerformanceUpgrade3 || s.IndexOf("callto", StringComparison.InvariantCulture) >= 0)
+					if (!MUsePerformanceUpgrade3 || s.IndexOf("callto", StringComparison.InvariantCultureIgnoreCase) >= 0)
 					{
 						s = Regex.Replace(s,
 							@"()\b(callto[://]+[^/]+(?:\s|$))",

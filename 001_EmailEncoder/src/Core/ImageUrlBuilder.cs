@@ -86,7 +86,7 @@ namespace EmailEncoder.Core
                 p.Encoding = builder.Encoding;
                 // Reparses the original string with the real encoding so the image text decodes
                 // correctly.
-                p.Parse(parameterstring); // Reparse the string using the correct encoding possibly fixing the image text
+                p.Parse(parameterstring.Replace("&amp;", "&")); // Reparse the string using the correct encoding possibly fixing the image text
             }
             
             if(!string.IsNullOrEmpty(p[ParameterImageText]))

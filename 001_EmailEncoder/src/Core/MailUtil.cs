@@ -13,17 +13,18 @@ namespace EmailEncoder.Core {
 		public static bool SendMail(string toAddress, string senderAddress, string subject, string message) {
 			try {
 				//Send mail to recipient
-				var mail = new MailMessage(senderAddress, toAddress, subject, message);
-				var client = new SmtpClient();
-				client.Send(mail);
+				using (var mail = new MailMessage(senderAddress, toAddress, subject, message))
+				using (var client = new SmtpClient()) {
+					client.Send(mail);
 
-				//Send mail to sender
-				if(!string.IsNullOrEmpty(senderAddress) && EmailEncoderModule.Config.SendMailFormCopy) {
-					var senderSubject = Resources.EmailEncoder.MailUtil_SendMail_Copy + ": " + subject;
-					var senderMail = new MailMessage(EmailEncoderModule.Config.MailFormSender, senderAddress, senderSubject, message);
-					client.Send(senderMail);
+					//Send mail to sender
+					if(!string.IsNullOrEmpty(senderAddress) && EmailEncoderModule.Config.SendMailFormCopy) {
+						var senderSubject = Resources.EmailEncoder.MailUtil_SendMail_Copy + ": " + subject;
+						using (var senderMail = new MailMessage(EmailEncoderModule.Config.MailFormSender, senderAddress, senderSubject, message))
+							client.Send(senderMail);
+					}
+					return true;
 				}
-				return true;
 			} catch (Exception e) {
 				Log.Error("Error sending mail to: " + toAddress + " from: " + senderAddress, e);
 				return false;

@@ -16,7 +16,8 @@ namespace EmailEncoder.EmailEncoder
             output.WriteAttribute("id", this.ClientID);
             output.WriteAttribute("type", "image");
             
-            output.WriteAttribute("src", this.ImageUrl);
+            // A path from the application root ("~/...") is written as the browser can reach it.
+            output.WriteAttribute("src", this.ImageUrl.StartsWith("~") ? ResolveClientUrl(this.ImageUrl) : this.ImageUrl);
 
             output.WriteAttribute("class", this.CssClass);
             output.WriteAttribute("alt", this.AlternateText);

@@ -93,6 +93,7 @@ namespace EmailEncoder.EmailEncoder.Controls
 				gRecaptchaResponse += "&response=" + Request.Params[InputFieldId.Replace("_", "$")];
 				var byteArray = System.Text.Encoding.ASCII.GetBytes(gRecaptchaResponse);
 				var responseArray = myWebClient.UploadData(EmailEncoderModule.Config.CaptchaVerifyUrl, "POST", byteArray);
+				myWebClient.Dispose();
 				if (System.Text.Encoding.ASCII.GetString(responseArray).StartsWith("true"))
 				{
 					_errorMessage = string.Empty;
