@@ -74,6 +74,17 @@ namespace Tests
 			XmlNode written = metabase.SelectSingleNode("//entry[@name='" + name + "']");
 			Assert.Equal("IIsWebDirectory", written.Attributes["class"].Value);
 			Assert.Equal("/tmp/elsewhere", written.SelectSingleNode("entry[@name='sub']/property[@name='Path']").InnerText);
+
+			ServerBinding binding = site.ServerBindings[0];
+			try
+			{
+				site.ServerBindings[0] = new ServerBinding(binding.IP, 8081, null);
+				Assert.Equal(8081, new IIsWebService("localhost").WebServers.Single(s => s.ServerComment == "EmailEncoder test site").DefaultPort);
+			}
+			finally
+			{
+				site.ServerBindings[0] = binding;
+			}
 		}
 
 		[Fact]
@@ -144,6 +155,17 @@ namespace Tests
 			failing.RunWorkerAsync();
 			Assert.True(done.WaitOne(10000));
 			Assert.Equal("disk full", error.Message);
+
+			// A worker runs again as soon as it is free.
+			for (int i = 0; i < 20; i++)
+			{
+				while (failing.IsWorking)
+				{
+				}
+				done.Reset();
+				failing.RunWorkerAsync();
+				Assert.True(done.WaitOne(10000));
+			}
 		}
 	}
 }

@@ -10,6 +10,7 @@ using Se.AlteTec.Drawing;
 using Se.AlteTec.Installation;
 using Se.AlteTec.License;
 using Se.AlteTec.Text;
+using Se.AlteTec.Xml;
 using Xunit;
 
 namespace Tests
@@ -88,6 +89,9 @@ namespace Tests
 			Assert.Equal(2, again.Count);
 			Assert.Equal("red", again["color"]);
 			Assert.Equal("12", BindEvaluator.GetValue("font-size", h));
+			h.AddRange(HashtableString.Parse("color;weight:bold", ":", ";"));
+			Assert.Equal("red", h["color"]);
+			Assert.Equal("bold", h["weight"]);
 		}
 
 		[Fact]
@@ -144,6 +148,21 @@ namespace Tests
 			Assert.Equal(1, webConfig.SelectNodes("/configuration/system.web/httpModules/add[@name='m']").Count);
 			Assert.Equal("two", util.GetApplicationSetting("key"));
 			Directory.Delete(folder, true);
+		}
+
+		[Fact]
+		public void XmlMergeCopiesContentAndSkipsUniqueElements()
+		{
+			XmlDocument dest = new XmlDocument();
+			dest.LoadXml("<c xmlns:p='urn:p'><p:a /><u /></c>");
+			XmlDocument src = new XmlDocument();
+			src.LoadXml("<c xmlns:p='urn:p'><p:a /><u k='2' _uniqueElementInParent='true' /><t x='1'>text<!--note--><![CDATA[<d>]]></t></c>");
+			Assert.True(XmlUtil.MergeXml(dest.DocumentElement, src.DocumentElement));
+			Assert.Equal("<c xmlns:p=\"urn:p\"><p:a /><u /><t x=\"1\">text<!--note--><![CDATA[<d>]]></t></c>", dest.OuterXml);
+
+			XmlDocument copy = new XmlDocument();
+			XmlUtil.CloneNode(copy, src.DocumentElement.LastChild, true, null, ElementInsertPosition.Last);
+			Assert.Equal("<t x=\"1\">text<!--note--><![CDATA[<d>]]></t>", copy.OuterXml);
 		}
 
 		[Fact]

@@ -137,9 +137,10 @@ namespace Se.AlteTec
 		/// <param name="hts">A HashtableString instance with keys that should be 
 		/// added/replaced in the current HashtableString.</param>
 		public void AddRange(HashtableString hts) {
-			// A null value in hts replaces the existing value with null; values are not skipped.
+			// A null value in hts leaves an existing value as it is.
 			foreach( string key in hts.Keys )
-				this[key] = hts[key];
+				if( hts[key] != null || !Contains(key) )
+					this[key] = hts[key];
 		}
 
 		/// <summary>
@@ -409,9 +410,8 @@ namespace Se.AlteTec
 		public static HashtableString Parse(string data, string keyValueSeparator, string keyValueSeparatorExpression, string pairSeparatorExpression, RegexOptions keyValueSeparatorOptions, RegexOptions pairSeparatorOptions, CoderDelegate decoder) {
 			HashtableString		retVal = new HashtableString();
 
-			// Data of two characters or fewer gives an empty table, so "a=b" parses but "ab" does
-			// not.
-			if(data != null && data.Length > 2)  {
+			// Null or empty data gives an empty table.
+			if(data != null && data.Length > 0)  {
 				string[]	pairList = Regex.Split(data, pairSeparatorExpression, pairSeparatorOptions);
 				foreach(string s in pairList) {
 					string		key = s, value = null;

@@ -145,8 +145,17 @@ namespace Se.AlteTec.Data
 				_con = cmd.Connection;
 			}
 			// The reader holds the connection busy until Close(), so the connection cannot run
-			// another command meanwhile.
-			_reader = cmd.ExecuteReader();
+			// another command meanwhile. A connection opened here is closed when the query fails.
+			try
+			{
+				_reader = cmd.ExecuteReader();
+			}
+			catch
+			{
+				if(_con != null)
+					_con.Close();
+				throw;
+			}
 
 		}
 
@@ -807,7 +816,7 @@ namespace Se.AlteTec.Data
 			if(_reader != null)
 				return _reader.GetDateTime(i);
 			else if(_dataTable != null)
-				return DateTime.Parse(_dataTable.Rows[_position][i].ToString());
+				return Convert.ToDateTime(_dataTable.Rows[_position][i]);
 			
 			throw new System.ArgumentException("Can't perform action on an uninitialized SqlUtil!");
 		}

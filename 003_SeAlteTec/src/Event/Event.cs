@@ -352,14 +352,17 @@ namespace Se.AlteTec.Event
 			mb.Text = Question;
 			mb.Icon = Windows.Forms.MessageBoxExIcon.Question;
 
-			// PossibleAnswers is used as a flag set; a button is added for each of Yes, YesToAll
-			// and No that is set.
+			// PossibleAnswers is used as a flag set; a button is added for each answer that is set.
 			if ( (PossibleAnswers & QuestionAnswer.Yes) > 0 )
 				CreateButton( mb, "Yes", QuestionAnswer.Yes );
 			if ( (PossibleAnswers & QuestionAnswer.YesToAll) > 0 )
 				CreateButton( mb, "Yes to all", QuestionAnswer.YesToAll );
 			if ( (PossibleAnswers & QuestionAnswer.No) > 0 )
 				CreateButton( mb, "No", QuestionAnswer.No );
+			if ( (PossibleAnswers & QuestionAnswer.NoToAll) > 0 )
+				CreateButton( mb, "No to all", QuestionAnswer.NoToAll );
+			if ( (PossibleAnswers & QuestionAnswer.Cancel) > 0 )
+				CreateButton( mb, "Cancel", QuestionAnswer.Cancel );
 
 			string sAnswer = mb.Show( owner );
 			// The returned string is parsed back into QuestionAnswer, which relies on each

@@ -32,7 +32,7 @@ namespace Se.AlteTec.Threading
 			get{return WorkerSupportsCancellation && _cancellationPending;}
 		}
 
-		[DefaultValue(false)]
+		[DefaultValue(true)]
 		public bool WorkerSupportsCancellation
 		{
 			get{return _workerSupportsCancellation;}
@@ -72,8 +72,8 @@ namespace Se.AlteTec.Threading
 			set
 			{
 				_priority = value;
-				// The new priority also applies to a worker that is already running.
-				if (WorkerThread != null)
+				// The new priority also applies to a worker that is still running.
+				if (WorkerThread != null && WorkerThread.IsAlive)
 					WorkerThread.Priority = value;
 			}
 		}
@@ -97,12 +97,12 @@ namespace Se.AlteTec.Threading
 				_isWorking = true;
 				_cancellationPending = false;
 
-				// A monitor that is still alive is reused rather than started a second time.
-				if (MonitorThread == null || !MonitorThread.IsAlive)
-				{
-					MonitorThread = new Thread(new ThreadStart(StartMonitor));
-					MonitorThread.Start();
-				}
+				// A monitor that is still alive has already cleared the flag and is ending, so it
+				// is waited for before a new one starts.
+				if (MonitorThread != null && MonitorThread.IsAlive)
+					MonitorThread.Join();
+				MonitorThread = new Thread(new ThreadStart(StartMonitor));
+				MonitorThread.Start();
 			}
 		}
 

@@ -421,15 +421,19 @@ namespace Se.AlteTec.Xml
 				parentNode.AppendChild(childNode);
 			if( node.NodeType == XmlNodeType.Element )
 			{
-				// The check is on the parent, so a copy placed directly under a document, which
-				// has no attributes, gets none; ignored attribute names are never copied.
-				if( parentNode.Attributes != null )
+				// Ignored attribute names are never copied.
+				if( node.Attributes != null )
 					AddXmlAttributes(childNode, node.Attributes, true, ignoreAttributeNames);
 				if( deepCopy )
 				{
 					for(int i = 0; i < node.ChildNodes.Count; i++)
 						CloneNode(childNode, node.ChildNodes[i], deepCopy, ignoreAttributeNames, ElementInsertPosition.Last);
 				}
+			}
+			else
+			{
+				// Text, CDATA, comments and the like carry their content as their value.
+				childNode.Value = node.Value;
 			}
 			return childNode;
 		}
@@ -526,7 +530,7 @@ namespace Se.AlteTec.Xml
 			if( target.NamespaceURI != null && target.NamespaceURI.Length > 0) 
 			{
 				string prefix = "mp";
-				name = prefix +":"+ target.Name;
+				name = prefix +":"+ target.LocalName;
 				m =  new XmlNamespaceManager(new NameTable());
 				m.AddNamespace(prefix, target.NamespaceURI);
 			}
@@ -719,13 +723,12 @@ namespace Se.AlteTec.Xml
 					// Didn't find any matches, insert the node
 					if( !matchFound )
 					{
-						// If a unique element already exists by name but did not match, the whole
-						// merge at this level returns false and the remaining siblings are not
-						// merged.
+						// A unique element that already exists by name but did not match is
+						// skipped, and the remaining siblings are merged.
 						if( helper.IsUniqueElementInParent && 
 							SelectMatchingNodes(dest, node2).Count > 0)
 						{
-							return false;
+							continue;
 						}
 						// Merge-control attributes are never copied into the destination.
 						CloneNode(dest, node2, true,

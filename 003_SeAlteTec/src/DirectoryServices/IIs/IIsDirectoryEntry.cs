@@ -63,9 +63,14 @@ namespace Se.AlteTec.DirectoryServices.IIs
 			get 
 			{
 				// The parent is built lazily and kept. It is null if the parent's schema class is
-				// none of the four recognised classes.
+				// none of the four recognised classes, and that entry is closed.
 				if(_parent == null)
-					_parent = GetIIsDirectoryEntry(DirectoryEntry.Parent);
+				{
+					DirectoryEntry parent = DirectoryEntry.Parent;
+					_parent = GetIIsDirectoryEntry(parent);
+					if(_parent == null)
+						parent.Close();
+				}
 								
 				return _parent;				
 			} 
@@ -197,6 +202,8 @@ namespace Se.AlteTec.DirectoryServices.IIs
         {
             _directoryEntry.Close();
             _directoryEntry.Dispose();
+            if (_parent != null)
+                _parent.Dispose();
         }
 
         /// <summary>

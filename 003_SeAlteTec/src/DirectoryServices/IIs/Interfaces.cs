@@ -910,7 +910,11 @@ namespace Se.AlteTec.DirectoryServices.IIs
 		public ServerBinding this[int i]
 		{
 			get { return (ServerBinding) base.List[i]; }
-			set { base.List[i] = value; }
+			set
+			{
+				base.List[i] = value;
+				this.UpdateToWebServer();
+			}
 		}
 
 
