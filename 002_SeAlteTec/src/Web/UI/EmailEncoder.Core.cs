@@ -5,7 +5,7 @@ namespace Se.AlteTec.Web.UI {
         private string _scriptPageUrl;
         public static System.Xml.XmlDocument LanguageDocument {
             get {
-                // The document is static and shared by every page and request. It is built once
+                // The document is static and shared by every page and request. It is built
                 // from all *.xml files in the language directory, merged in the order GetFiles
                 // returns them. With no existing directory it stays an empty document.
                 // It is shared only once every file is merged, so no request reads a partial
