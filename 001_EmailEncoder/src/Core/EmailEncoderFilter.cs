@@ -46,7 +46,7 @@ namespace EmailEncoder.Core
 		protected override string ParseText(string text)
 		{
 			// Each text chunk is parsed as it passes through the filter.
-			return _parser.ParseData2(text);
+			return _parser.ParseData(text);
 		}
 
         internal static bool DebugEnabled

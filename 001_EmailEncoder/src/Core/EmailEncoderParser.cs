@@ -67,7 +67,7 @@ namespace EmailEncoder.Core
 
 		#region Public Methods
 
-		internal string ParseData2(string data)
+		internal string ParseData(string data)
 		{
 			if (string.IsNullOrEmpty(data))
 			{
@@ -121,17 +121,17 @@ namespace EmailEncoder.Core
 				if (s.Length >= 17)
 				{
 					// Evaluate tag e.g. <a href="mailto">... 
-					bool mUsePerformanceUpgrade3MailtoExists = true;
-					bool mUsePerformanceUpgrade3CalltoExists = true;
-					bool mUsePerformanceUpgrade3AtExists = true;
+					bool mailtoExists = true;
+					bool calltoExists = true;
+					bool atExists = true;
 
-					if (MUsePerformanceUpgrade3)
+					if (UseQuickPrecheck)
 					{
-						mUsePerformanceUpgrade3MailtoExists = s.IndexOf("mailto", StringComparison.InvariantCultureIgnoreCase) >= 0;
-						mUsePerformanceUpgrade3CalltoExists = s.IndexOf("callto", StringComparison.InvariantCultureIgnoreCase) >= 0;
-						mUsePerformanceUpgrade3AtExists = s.IndexOf('@') >= 0;
+						mailtoExists = s.IndexOf("mailto", StringComparison.InvariantCultureIgnoreCase) >= 0;
+						calltoExists = s.IndexOf("callto", StringComparison.InvariantCultureIgnoreCase) >= 0;
+						atExists = s.IndexOf('@') >= 0;
 					}
-					if (mUsePerformanceUpgrade3MailtoExists)
+					if (mailtoExists)
 					{
 
 						s = Regex.Replace(s,
@@ -160,7 +160,7 @@ namespace EmailEncoder.Core
 					}
 
 					//Skype links
-					if (mUsePerformanceUpgrade3CalltoExists)
+					if (calltoExists)
 					{
 						s = Regex.Replace(s,
 							@"(<[^<]+)(href\s*=\s*)([""'])\s*(callto:[^\3]+?)\s*\3",
@@ -188,7 +188,7 @@ namespace EmailEncoder.Core
 					// Escape email links.
 					if (EmailEncoderModule.LicenseData != null && !EmailEncoderModule.LicenseData.IsDemoLicense)
 					{ // if the licens is demo. a link won't be escapet.
-						if (mUsePerformanceUpgrade3AtExists)
+						if (atExists)
 						{
 							// replace - what ever follows after ATTR_NAME="mailto:"
 							s = Regex.Replace(s,
@@ -311,7 +311,7 @@ namespace EmailEncoder.Core
 				// Does content contain callto
 				if (s.Length >= 11 && EmailEncoderModule.Config.EmailEncoderMode != EmailEncodeModes.None)
 				{
-					if (!MUsePerformanceUpgrade3 || s.IndexOf("callto", StringComparison.InvariantCultureIgnoreCase) >= 0)
+					if (!UseQuickPrecheck || s.IndexOf("callto", StringComparison.InvariantCultureIgnoreCase) >= 0)
 					{
 						s = Regex.Replace(s,
 							@"()\b(callto[://]+[^/]+(?:\s|$))",
@@ -323,7 +323,7 @@ namespace EmailEncoder.Core
 				// Search for non link subscriptions
 				if (s.Length >= 6 && EmailEncoderModule.Config.EmailEncoderMode != EmailEncodeModes.None)
 				{
-					if (!MUsePerformanceUpgrade3 || s.IndexOf('@') >= 0)
+					if (!UseQuickPrecheck || s.IndexOf('@') >= 0)
 					{
 						s = Regex.Replace(s,
 							@"
@@ -540,7 +540,7 @@ namespace EmailEncoder.Core
 				Se.AlteTec.Web.JScriptUtil.ApplicationBasePath + "EmailEncoder/Scripts/EmailEncoder.js"));
 
 
-		internal bool MUsePerformanceUpgrade3 = true;
+		internal bool UseQuickPrecheck = true;
 		#endregion
 	}
 }

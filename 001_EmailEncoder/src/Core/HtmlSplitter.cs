@@ -12,12 +12,12 @@ namespace EmailEncoder.Core {
 		private const RegexOptions DefaultOptions = RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline;
 
 		private GroupToken _tagGroupToken;
-		private StringTokenizer _tagTokenizer2;
+		private StringTokenizer _tagTokenizer;
 
-		private StringTokenizer TagTokenizer2 {
+		private StringTokenizer TagTokenizer {
 			get {
-				if (_tagTokenizer2 == null) {
-					_tagTokenizer2 = new StringTokenizer();
+				if (_tagTokenizer == null) {
+					_tagTokenizer = new StringTokenizer();
 					_tagGroupToken = new GroupToken("<", ">", true);
 					var notParsableGroupAttributeDouble =
 						new GroupToken("(?<=<[^>]*)\"[^\"]*\"", true, RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
@@ -27,11 +27,11 @@ namespace EmailEncoder.Core {
 
 					notParsableGroupAttributeDouble.PossibleParentGroups.Add(_tagGroupToken);
 					notParsableGroupAttributeSingle.PossibleParentGroups.Add(_tagGroupToken);
-					_tagTokenizer2.GroupingTokens.Add(notParsableGroupAttributeSingle);
-					_tagTokenizer2.GroupingTokens.Add(notParsableGroupAttributeDouble);
-					_tagTokenizer2.GroupingTokens.Add(_tagGroupToken);
+					_tagTokenizer.GroupingTokens.Add(notParsableGroupAttributeSingle);
+					_tagTokenizer.GroupingTokens.Add(notParsableGroupAttributeDouble);
+					_tagTokenizer.GroupingTokens.Add(_tagGroupToken);
 				}
-				return _tagTokenizer2;
+				return _tagTokenizer;
 			}
 		}
 
@@ -205,7 +205,7 @@ namespace EmailEncoder.Core {
 		/// Character scanner that tracks quoted attribute values. Script, comment and CDATA bodies
 		/// become Ignored segments, each including its closing marker.
 		/// </summary>
-		public void SplitHtml3(ArrayList l, string html) {
+		public void ScanHtml(ArrayList l, string html) {
 			bool inTag = false;
 			bool inQuote = false;
 			bool inQQuote = false;
@@ -305,12 +305,12 @@ namespace EmailEncoder.Core {
 		/// Alternative split using tokenizer groups. Quoted attributes nested in a tag keep a
 		/// '&gt;' inside quotes from ending the tag.
 		/// </summary>
-		public void SplitHtml2(ArrayList segments, string html) {
+		public void TokenizeHtml(ArrayList segments, string html) {
 			try {
-				TagTokenizer2.Source = html;
+				TagTokenizer.Source = html;
 				int lastPos = 0;
 
-				foreach (TokenizerGroupToken token in TagTokenizer2.Groups) {
+				foreach (TokenizerGroupToken token in TagTokenizer.Groups) {
 					HtmlSegmentType type = HtmlSegmentType.Content;
 					if (token.GroupingToken == _tagGroupToken) {
 						type = HtmlSegmentType.Tag;
@@ -327,7 +327,7 @@ namespace EmailEncoder.Core {
 					segments.Add(new HtmlSegment(html.Substring(lastPos), HtmlSegmentType.Content));
 				}
 			} catch (System.Exception ex) {
-				EmailEncoderModule.Log.Error("Error Splitting Html 2;" + html, ex);
+				EmailEncoderModule.Log.Error("Error tokenizing html;" + html, ex);
 				throw;
 			}
 		}
@@ -335,7 +335,7 @@ namespace EmailEncoder.Core {
 		public HtmlSegment[] SplitHtml(string html) {
 			try {
 				var segments = new ArrayList();
-				SplitHtml3(segments, html);
+				ScanHtml(segments, html);
 				return segments.ToArray(typeof (HtmlSegment)) as HtmlSegment[];
 			} catch (System.Exception ex) {
 				EmailEncoderModule.Log.Error("Error split html;" + html, ex);
