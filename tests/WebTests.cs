@@ -247,8 +247,8 @@ namespace Tests
 
 			visitor = new Visitor(SiteHost.Create(new Dictionary<string, string> { { "EmailProtectorType", "EmailEncoder.Core.EmailProtector.ConfirmProtector, EmailEncoder" } }));
 			form = visitor.FollowEncodedLink(0);
-			string first = visitor.Submit(form, "ctl03$ImageButton1.x", "5", "ctl03$ImageButton1.y", "5");
-			string second = visitor.Submit(form, "ctl03$ImageButton2.x", "5", "ctl03$ImageButton2.y", "5");
+			string first = visitor.Submit(form, "ctl03$FirstChoiceButton.x", "5", "ctl03$FirstChoiceButton.y", "5");
+			string second = visitor.Submit(form, "ctl03$SecondChoiceButton.x", "5", "ctl03$SecondChoiceButton.y", "5");
 			string yes = first.Contains("mailto:") ? first : second, no = first.Contains("mailto:") ? second : first;
 			Assert.Contains("<a href=\"mailto:support@example.com?subject=", yes);
 			Assert.DoesNotContain("mailto:", no);

@@ -4,8 +4,8 @@
 <div class="ee-instruction"><asp:Literal ID="InstructionLiteral" runat="server" /></div>
 <div id="eeControlDiv" runat="server"></div>
 <div class="ee-choice">
-    <ee:StrictImageButton ID="ImageButton1" runat="server" CssClass="ee-image-button" OnCommand="ValidatePostBack" />
-    <ee:StrictImageButton ID="ImageButton2" runat="server" CssClass="ee-image-button" OnCommand="ValidatePostBack" />
+    <ee:StrictImageButton ID="FirstChoiceButton" runat="server" CssClass="ee-image-button" OnCommand="ValidatePostBack" />
+    <ee:StrictImageButton ID="SecondChoiceButton" runat="server" CssClass="ee-image-button" OnCommand="ValidatePostBack" />
 </div>
 <div id="eeButtonDiv"></div>
 <div class="ee-buttons">

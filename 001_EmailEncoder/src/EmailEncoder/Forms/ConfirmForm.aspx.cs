@@ -15,8 +15,8 @@ namespace EmailEncoder.EmailEncoder.Forms
         protected System.Web.UI.WebControls.Button CloseButton;
         protected System.Web.UI.WebControls.Literal BackgroundLiteral;
         protected System.Web.UI.WebControls.Literal InstructionLiteral;
-        protected StrictImageButton ImageButton1;
-        protected StrictImageButton ImageButton2;
+        protected StrictImageButton FirstChoiceButton;
+        protected StrictImageButton SecondChoiceButton;
 
         protected override void Page_Load(object sender, EventArgs e)
         {
@@ -54,40 +54,38 @@ namespace EmailEncoder.EmailEncoder.Forms
         {
             // Even or odd millisecond decides the order, so each text lands first about half the
             // time.
-            var random = (DateTime.Now.Millisecond%2 == 0);
-            var value1 = random ? Resources.EmailEncoder.Forms_ConfirmForm_Yes : Resources.EmailEncoder.Forms_ConfirmForm_No;
-            var value2 = random ? Resources.EmailEncoder.Forms_ConfirmForm_No : Resources.EmailEncoder.Forms_ConfirmForm_Yes;
+            var yesFirst = (DateTime.Now.Millisecond%2 == 0);
+            var firstText = yesFirst ? Resources.EmailEncoder.Forms_ConfirmForm_Yes : Resources.EmailEncoder.Forms_ConfirmForm_No;
+            var secondText = yesFirst ? Resources.EmailEncoder.Forms_ConfirmForm_No : Resources.EmailEncoder.Forms_ConfirmForm_Yes;
 
             CloseButton.Visible = false; // This was just a cancel button :)
             // Texts are drawn as images so the button words are not plain text in the page.
-            ImageButton1.ImageUrl = CreateImage(value1);
-            ImageButton2.ImageUrl = CreateImage(value2);
+            FirstChoiceButton.ImageUrl = CreateImage(firstText);
+            SecondChoiceButton.ImageUrl = CreateImage(secondText);
 
             var salt = Request["s"];
             var protector = EmailProtector.Protector;
             // Each button carries its own text encrypted, so the postback says which text was
             // picked.
-            ImageButton1.CommandArgument = protector.Encrypt(salt, value1);
-            ImageButton2.CommandArgument = protector.Encrypt(salt, value2);
+            FirstChoiceButton.CommandArgument = protector.Encrypt(salt, firstText);
+            SecondChoiceButton.CommandArgument = protector.Encrypt(salt, secondText);
             if (Request["js"] != null && Request["js"].ToLower() == "true")
             {
                 var queryJShow = new ParameterString(LinkQuery);
                 // The key is added to the link query so the script dialog can post it back as
                 // eeKey.
-                queryJShow.Add(ParameterEeKey, ImageButton1.CommandArgument);
-                var urlshow = queryJShow;
+                queryJShow.Add(ParameterEeKey, FirstChoiceButton.CommandArgument);
                 var queryJHide = new ParameterString(LinkQuery);
-                queryJHide.Add(ParameterEeKey, ImageButton2.CommandArgument);
-                var urlhide = queryJHide;
-                ImageButton1.OnClientClick = "javascript:smwee.submitEEMailForm('" + urlshow +"',null,null,null,null,null);";
-                ImageButton2.OnClientClick = "javascript:smwee.submitEEMailForm('" + urlhide + "',null,null,null,null,null);";
+                queryJHide.Add(ParameterEeKey, SecondChoiceButton.CommandArgument);
+                FirstChoiceButton.OnClientClick = "javascript:smwee.submitEEMailForm('" + queryJShow +"',null,null,null,null,null);";
+                SecondChoiceButton.OnClientClick = "javascript:smwee.submitEEMailForm('" + queryJHide + "',null,null,null,null,null);";
             }
             else
             {
                 // Without script the buttons post back normally and ValidatePostBack handles the
                 // command.
-                ImageButton1.OnClientClick = null;
-                ImageButton2.OnClientClick = null;
+                FirstChoiceButton.OnClientClick = null;
+                SecondChoiceButton.OnClientClick = null;
             }
             
             
@@ -109,7 +107,7 @@ namespace EmailEncoder.EmailEncoder.Forms
         }
 
 // ReSharper disable InconsistentNaming
-        protected void ValidatePostBack(object senderm, System.Web.UI.WebControls.CommandEventArgs e)
+        protected void ValidatePostBack(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
             // Comparing to the close text lets a close command return to the go-back page when one
             // is set.
@@ -147,8 +145,8 @@ namespace EmailEncoder.EmailEncoder.Forms
                     CloseButton.OnClientClick = "javascript:smwee.hideEEDialog();";
                 }
                 CloseButton.Visible = true;
-                ImageButton1.Visible = false;
-                ImageButton2.Visible = false;
+                FirstChoiceButton.Visible = false;
+                SecondChoiceButton.Visible = false;
                 return true;
             }
             return false;
