@@ -178,8 +178,7 @@ namespace EmailEncoder.Core {
 				ISessionHandler sessionHandler = SessionHandlerFactory.GetSessionHandler(ctx.Handler);
 				if (sessionHandler != null) {
 					try {
-						object cult;
-						cult = sessionHandler["EmailEncoderLanguage"];
+						object cult = sessionHandler["EmailEncoderLanguage"];
 						if (cult != null) {
 							culture = cult.ToString();
 						}

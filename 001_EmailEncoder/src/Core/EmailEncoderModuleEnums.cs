@@ -44,20 +44,20 @@ namespace EmailEncoder.Core
     }
 
     /// <summary>
-    /// Token type in the SimpleParser
+    /// Segment type in the HtmlSplitter
     /// </summary>
     public enum HtmlSegmentType
     {
         /// <summary>
-        /// Token in HtmlParser is meta-tag, script or attribute
+        /// Segment is a script, comment or CDATA section
         /// </summary>
         Ignored,
         /// <summary>
-        /// Token in HtmlParser is tag
+        /// Segment is a tag
         /// </summary>
         Tag,
         /// <summary>
-        /// Token in HtmlParser is text content
+        /// Segment is text content
         /// </summary>
         Content
     }

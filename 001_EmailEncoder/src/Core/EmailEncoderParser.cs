@@ -292,7 +292,7 @@ namespace EmailEncoder.Core
 				}
 			}
 
-			scriptBuilder.AppendLine(string.Format("<script type=\"text/javascript\" >//<![CDATA[", new object[0]));
+			scriptBuilder.AppendLine("<script type=\"text/javascript\" >//<![CDATA[");
 			scriptBuilder.AppendLine(string.Format("var smwee = new emailEncoder('{0}',{1},{2});", Se.AlteTec.Web.JScriptUtil.ApplicationBasePath, EmailEncoderModule.Config.AddTitleOnMailtoLinks.ToString().ToLower(), EmailEncoderModule.Config.DisableAjaxDialogs.ToString().ToLower()));
 			scriptBuilder.AppendLine("//]]>").AppendLine("</script>");
 
@@ -497,8 +497,7 @@ namespace EmailEncoder.Core
 			{
 				string protocol = m.Groups[1].Value; // protocol
 				string address = m.Groups[2].Value; // address
-				string result = protocol + address.Substring(0, (int)Math.Ceiling(address.Length / (double)2)) + "...";
-				return result;
+				return protocol + address.Substring(0, (int)Math.Ceiling(address.Length / 2.0)) + "...";
 			}
 			// match "sdfsadf@sadfkljsdaf.xd"
 			m = Regex.Match(text, @"^([^\@]+)(\@.+)$", RegexOptions.Compiled | RegexOptions.Singleline);
@@ -506,8 +505,7 @@ namespace EmailEncoder.Core
 			{
 				string address = m.Groups[1].Value; // address
 				string domain = m.Groups[2].Value; // domain
-				string result = address.Substring(0, (int)Math.Ceiling(address.Length / (double)2)) + "..." + domain;
-				return result;
+				return address.Substring(0, (int)Math.Ceiling(address.Length / 2.0)) + "..." + domain;
 			}
 			// no escapings
 			return text;

@@ -50,8 +50,7 @@ namespace EmailEncoder.Core
 			{
 				if (_displayValue == null)
 				{
-					LinkType linktype = LinkType;
-					if (linktype == LinkType.Mailto)
+					if (LinkType == LinkType.Mailto)
 					{
 						_displayValue = Regex.Replace(Link, "^mailto:(.+?)(?:\\?.*|$)", "$1", RegexOptions.IgnoreCase);
 					}
@@ -116,8 +115,7 @@ namespace EmailEncoder.Core
 
 			if (Uri.IsWellFormedUriString(link, UriKind.Relative))
 			{
-				var uri = new Uri(baseUri, link);
-				link = uri.ToString();
+				link = new Uri(baseUri, link).ToString();
 			}
 
 			return link;

@@ -158,27 +158,26 @@ namespace EmailEncoder.EmailEncoder {
         ///     Write viewstate into the page instead of storing it to session
         /// </summary>
         protected override void SavePageStateToPersistenceMedium(object viewStateText) {
-            var los = CreateStateFormatter();
-            var m_stringWriter = new StringWriter();
-            los.Serialize(m_stringWriter, viewStateText);
+            var formatter = CreateStateFormatter();
+            var stringWriter = new StringWriter();
+            formatter.Serialize(stringWriter, viewStateText);
             viewState.Text =
-                String.Format("<div><input type=\"hidden\" name=\"__VIEWSTATE\" value=\"{0}\"/></div>", m_stringWriter);
+                String.Format("<div><input type=\"hidden\" name=\"__VIEWSTATE\" value=\"{0}\"/></div>", stringWriter);
         }
 
         /// <summary>
         ///     Get viewstate instead of getting it from session
         /// </summary>
         protected override object LoadPageStateFromPersistenceMedium() {
-            var los = CreateStateFormatter();
+            var formatter = CreateStateFormatter();
             var viewState = HttpContext.Current.Request.Form["__VIEWSTATE"];
             if (viewState != null && viewState.StartsWith(","))
                 viewState = viewState.Replace(",", "");
-            return !String.IsNullOrEmpty(viewState) ? los.Deserialize(viewState) : null;
+            return !String.IsNullOrEmpty(viewState) ? formatter.Deserialize(viewState) : null;
         }
 
         private LosFormatter CreateStateFormatter() {
-            string macKeyModifier = ViewStateUserKey;
-            return new LosFormatter(true, macKeyModifier);
+            return new LosFormatter(true, ViewStateUserKey);
         }
         #endregion
 
@@ -191,11 +190,11 @@ namespace EmailEncoder.EmailEncoder {
             base.Render(hw);
             hw.Flush();
             hw.Dispose();
-            var sr1 = new StreamReader(mem);
-            sr1.BaseStream.Position = 0;
+            var reader = new StreamReader(mem);
+            reader.BaseStream.Position = 0;
 
-            var html = sr1.ReadToEnd();
-            sr1.Dispose();
+            var html = reader.ReadToEnd();
+            reader.Dispose();
             mem.Dispose();
 
             var startStr = "<input type=\"hidden\"";

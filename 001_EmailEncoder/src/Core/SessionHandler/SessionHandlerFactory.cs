@@ -59,9 +59,9 @@ namespace EmailEncoder.Core.SessionHandler
                 }
             }
             Log.Debug("Parsing assemblies for ISessionHandlerBrokers done. Found " + SessionHandlerBrokers.Count + " instances.");
-            foreach (var sessionHanderBroker in SessionHandlerBrokers)
+            foreach (var sessionHandlerBroker in SessionHandlerBrokers)
             {
-                Log.Debug(sessionHanderBroker.GetType().FullName);
+                Log.Debug(sessionHandlerBroker.GetType().FullName);
             }
         }
 
@@ -74,9 +74,9 @@ namespace EmailEncoder.Core.SessionHandler
         {
             if(handler == null) return null;
             // Brokers are asked in discovery order and the first non-null answer wins.
-            foreach (var brokers in SessionHandlerBrokers)
+            foreach (var broker in SessionHandlerBrokers)
             {
-                var sessionHandler = brokers.GetSessionHandler(handler);
+                var sessionHandler = broker.GetSessionHandler(handler);
                 if (sessionHandler != null)
                     return sessionHandler; // Lets return the first we find... There should not be many brokers anyways.
             }

@@ -85,15 +85,15 @@ namespace EmailEncoder.EmailEncoder.Controls
 
 			if (Request.Params[ValueFieldId.Replace("_", "$")] != null && Request.Params[InputFieldId.Replace("_", "$")] != null)
 			{
-				var myWebClient = new WebClient();
-				myWebClient.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-				var gRecaptchaResponse = "privatekey=" + CaptchaPrivateKey;
-				gRecaptchaResponse += "&remoteip=" + Request.UserHostAddress;
-				gRecaptchaResponse += "&challenge=" + Request.Params[ValueFieldId.Replace("_", "$")];
-				gRecaptchaResponse += "&response=" + Request.Params[InputFieldId.Replace("_", "$")];
-				var byteArray = System.Text.Encoding.ASCII.GetBytes(gRecaptchaResponse);
-				var responseArray = myWebClient.UploadData(EmailEncoderModule.Config.CaptchaVerifyUrl, "POST", byteArray);
-				myWebClient.Dispose();
+				var webClient = new WebClient();
+				webClient.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
+				var verifyRequest = "privatekey=" + CaptchaPrivateKey;
+				verifyRequest += "&remoteip=" + Request.UserHostAddress;
+				verifyRequest += "&challenge=" + Request.Params[ValueFieldId.Replace("_", "$")];
+				verifyRequest += "&response=" + Request.Params[InputFieldId.Replace("_", "$")];
+				var byteArray = System.Text.Encoding.ASCII.GetBytes(verifyRequest);
+				var responseArray = webClient.UploadData(EmailEncoderModule.Config.CaptchaVerifyUrl, "POST", byteArray);
+				webClient.Dispose();
 				if (System.Text.Encoding.ASCII.GetString(responseArray).StartsWith("true"))
 				{
 					_errorMessage = string.Empty;

@@ -33,7 +33,7 @@ namespace EmailEncoder.EmailEncoder.Forms
                 CloseButton.Visible = true;
             }
 
-            var ve = new ValidatorHelper
+            var validatorHelper = new ValidatorHelper
                 {
                     Control = infoDiv,
                     ErrorTitle = Resources.EmailEncoder.Forms_ErrorTitle
@@ -51,7 +51,7 @@ namespace EmailEncoder.EmailEncoder.Forms
                     OkButton.Visible = false;
                     return;
                 }
-                ve.AddError(error);
+                validatorHelper.AddError(error);
             }
             BackgroundLiteral.Text = Resources.EmailEncoder.Forms_Background_NonMailForm;
             if (EmailEncoderModuleConfiguration.Instance.RememberValidation)
@@ -106,7 +106,7 @@ namespace EmailEncoder.EmailEncoder.Forms
                 );
             eeScriptDiv.InnerHtml = runtimescript;
             // Render runs after the script is set so any postback error added above is shown.
-            ve.Render();
+            validatorHelper.Render();
         }
     }
 }

@@ -63,7 +63,7 @@ namespace EmailEncoder.EmailEncoder.Forms {
 		/// </summary>
 		internal void AddSubControl(Control placeHolder) {
 			//instanciate dynamic user control
-			string subControlPath = ((EmailProtector) Page).Protector.SubControlPath;
+			string subControlPath = EmailProtector.Protector.SubControlPath;
 			if (!String.IsNullOrEmpty(subControlPath) && placeHolder != null) {
 				var subControl = LoadControl(subControlPath);
 				if (subControl != null) {
