@@ -79,10 +79,10 @@ namespace EmailEncoder.EmailEncoder.Forms
                 var oc = ""{0}"";
                 buttonDiv.innerHTML = '<input type=""button"" value=""{1}"" class=""ee-button"" onclick=""'+oc+'"" />';
                 buttonDiv.innerHTML += '<input type=""button"" value=""{2}"" onclick=""javascript:smwee.hideEEDialog();"" class=""ee-button"" />';
-				var sendBtn2 = document.getElementById('{3}');
-				if(sendBtn2){{ sendBtn2.style.display = 'none';}}
-                var closeBtn2 = document.getElementById('{4}');
-			    if(closeBtn2){{ closeBtn2.style.display = 'none'; }}
+				var sendBtn = document.getElementById('{3}');
+				if(sendBtn){{ sendBtn.style.display = 'none';}}
+                var closeBtn = document.getElementById('{4}');
+			    if(closeBtn){{ closeBtn.style.display = 'none'; }}
 				if (document.layers) {{document.captureEvents(Event.KEYDOWN);}}
 				document.onkeydown = function(evt) {{
     				var keyCode = evt ? (evt.which ? evt.which : evt.keyCode) : event.keyCode;

@@ -87,8 +87,8 @@ namespace EmailEncoder.EmailEncoder.Forms {
 				script +=
 					@"var buttonDiv = document.getElementById('eeButtonDiv');
                 buttonDiv.innerHTML = '<input type=""button"" value=""" + Resources.EmailEncoder.Forms_Buttons_Close + @""" onclick=""javascript:smwee.hideEEDialog();"" class=""ee-button"" />';
-                var closeBtn2 = document.getElementById('" + BackButton.ClientID + @"');
-			    if(closeBtn2){ closeBtn2.style.display = 'none'; }";
+                var closeBtn = document.getElementById('" + BackButton.ClientID + @"');
+			    if(closeBtn){ closeBtn.style.display = 'none'; }";
 			} else { //tell EE_Script to display button Send and close btn and input fields
 				// Placeholders 1 to 5 are element IDs, or the literal null when a control is
 				// absent. Placeholder 0 is the link query.
@@ -109,10 +109,10 @@ namespace EmailEncoder.EmailEncoder.Forms {
                 buttonDiv.innerHTML = '<input type=""button"" value=""" + Resources.EmailEncoder.Forms_Buttons_Send +
 					@""" class=""ee-button"" onclick=""'+oc+'"" />';
                 buttonDiv.innerHTML += '<input type=""button"" value=""" + Resources.EmailEncoder.Forms_Buttons_Cancel + @""" onclick=""javascript:smwee.hideEEDialog();"" class=""ee-button"" />';
-			    var sendBtn2 = document.getElementById('" + SendButton.ClientID + @"');
-			    if(sendBtn2){sendBtn2.style.display = 'none';}
-                var closeBtn2 = document.getElementById('" + BackButton.ClientID + @"');
-			    if(closeBtn2){ closeBtn2.style.display = 'none'; }";
+			    var sendBtn = document.getElementById('" + SendButton.ClientID + @"');
+			    if(sendBtn){sendBtn.style.display = 'none';}
+                var closeBtn = document.getElementById('" + BackButton.ClientID + @"');
+			    if(closeBtn){ closeBtn.style.display = 'none'; }";
 			}
 			script += @"
 //]]>
