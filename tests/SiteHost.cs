@@ -9,14 +9,14 @@ using System.Web.Hosting;
 namespace Tests
 {
 	/// <summary>
-	/// Runs a copy of the site (001_EmailEncoder/src, with its bin) in ASP.NET in this process, so a
+	/// Runs a copy of the site (EmailEncoder/src, with its bin) in ASP.NET in this process, so a
 	/// test sends requests through the site's own web.config, modules, handlers and pages.
 	/// </summary>
 	public class SiteHost : MarshalByRefObject
 	{
 		public static string Root
 		{
-			get { return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_EmailEncoder/src")); }
+			get { return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../EmailEncoder/src")); }
 		}
 
 		/// <summary>
