@@ -151,10 +151,10 @@ namespace Se.AlteTec {
 			foundText = "";
 			// Only the first start delimiter is used; when it or a following end delimiter is
 			// missing, source comes back unchanged and foundText stays empty.
-			int si = source.IndexOf(startDelimiter);
-			if (si > -1)
+			int startDelimiterIndex = source.IndexOf(startDelimiter);
+			if (startDelimiterIndex > -1)
 			{
-				int startIndex = si + startDelimiter.Length;
+				int startIndex = startDelimiterIndex + startDelimiter.Length;
 				// begin after delimiters or line break..
 				if (startAfterNewLine)
 				{
@@ -173,9 +173,9 @@ namespace Se.AlteTec {
 					// bevara första delen alltid
 					string modifiedSource = "";
 					// Text before the start delimiter is always kept in the returned remainder.
-					if (si > 0)
+					if (startDelimiterIndex > 0)
 					{
-						modifiedSource = source.Substring(0, si);
+						modifiedSource = source.Substring(0, startDelimiterIndex);
 					}
 					// begin after delimiters or new line..
 					foundText = source.Substring(startIndex, endIndex - startIndex);
@@ -185,12 +185,12 @@ namespace Se.AlteTec {
 						// skip to first new ine after delimiter
 						if (startAfterNewLine)
 						{
-							int ntestIndex = source.IndexOf(Environment.NewLine, startIndex) + Environment.NewLine.Length;
+							int nextLineIndex = source.IndexOf(Environment.NewLine, startIndex) + Environment.NewLine.Length;
 							// Only skips forward when a newline actually follows; otherwise the
 							// remainder starts right after the end delimiter.
-							if (ntestIndex > startIndex)
+							if (nextLineIndex > startIndex)
 							{
-								startIndex = ntestIndex;
+								startIndex = nextLineIndex;
 							}
 						}
 						if (startIndex < source.Length)
@@ -237,16 +237,16 @@ namespace Se.AlteTec {
 		{
 			String pattern = "";
 			String delim;
-			int len;
+			int i;
 
 			// Builds an alternation of non-capturing groups, one per delimiter, e.g. {",", ";"}
 			// becomes "(?:,)|(?:;)".
-			for (len=0;len<delimiters.Length;len++) 
+			for (i=0;i<delimiters.Length;i++) 
 			{
 				if (pattern.Length>0)
 					pattern += "|";
 				// Every regex metacharacter in a delimiter is escaped, so it matches as plain text.
-				delim = Regex.Escape(delimiters[len]);
+				delim = Regex.Escape(delimiters[i]);
 				pattern = pattern + "(?:" + delim + ")";
 			}
 			// Wrapping in one capturing group makes Regex.Split put each matched delimiter into
@@ -741,10 +741,10 @@ namespace Se.AlteTec {
 			{
 				return word;
 			}
-			CharacterCaseModes ccm = GetCharacterMode(word);
+			CharacterCaseModes mode = GetCharacterMode(word);
 			// Mixed-case words keep their tail, e.g. "McDonald" stays as is, while "HELLO" becomes
 			// "Hello".
-			if (ccm != CharacterCaseModes.Mixed)
+			if (mode != CharacterCaseModes.Mixed)
 			{
 				word = word.ToLower();
 			}

@@ -37,13 +37,13 @@ namespace Se.AlteTec.Data
 			//indexer match
 			t = Regex.Replace(t,
 				"<%#Container.DataItem\\[(.*?)\\]\\.?(.*?)%>",
-				new MatchEvaluator(BindDataIndexerMatchEvaulator)
+				new MatchEvaluator(BindDataIndexerMatchEvaluator)
 				);
 
 			//search for usual <%# PropertyName %> bindings
 			t = Regex.Replace(t,
 				"<%#(.*?)%>",
-				new MatchEvaluator(BindDataPropertyMatchEvaulator)
+				new MatchEvaluator(BindDataPropertyMatchEvaluator)
 				);
 			return t;
 		}
@@ -69,7 +69,7 @@ namespace Se.AlteTec.Data
 			//method call match
 			string x = Regex.Replace(t,
 				"^([^\\.\\[\\(]+)\\(([^\\)]*)\\)\\.?(.*)",
-				new MatchEvaluator(GetValueMethodMatchEvaulator)
+				new MatchEvaluator(GetValueMethodMatchEvaluator)
 				);
 			// An empty result means the method path was resolved. An unchanged result means the
 			// text did not start with a call, so the next form is tried.
@@ -82,7 +82,7 @@ namespace Se.AlteTec.Data
 			// object itself.
 			x = Regex.Replace(t,
 				"^\\[([^\\]]*)\\]\\.?(.*)",
-				new MatchEvaluator(GetValueIndexerMatchEvaulator)
+				new MatchEvaluator(GetValueIndexerMatchEvaluator)
 				);
 			if (x.Length == 0)
 				return _value;
@@ -92,7 +92,7 @@ namespace Se.AlteTec.Data
 			//search for usual property bindings like SomeProperty
 			x = Regex.Replace(t,
 				"^([^\\.\\[]+)\\.?(.*)",
-				new MatchEvaluator(GetValuePropertyMatchEvaulator)
+				new MatchEvaluator(GetValuePropertyMatchEvaluator)
 				);
 			// Any text left here is an error message from the property evaluator.
 			if (x.Length > 0)
@@ -105,7 +105,7 @@ namespace Se.AlteTec.Data
 		/// Resolves "[args]" on the bound object's "Item" indexer. A quoted argument is passed as
 		/// string and anything else as int, so "[\"a\", 3]" looks up Item[string, int].
 		/// </summary>
-		private string GetValueIndexerMatchEvaulator(Match m)
+		private string GetValueIndexerMatchEvaluator(Match m)
 		{
 			string indexerName = "Item";
 			Type[] paramTypes = null;
@@ -200,9 +200,9 @@ namespace Se.AlteTec.Data
 		/// as the indexer. Empty parentheses still yield one empty argument, which fails the parse,
 		/// so calls with no arguments cannot be written.
 		/// </summary>
-		private string GetValueMethodMatchEvaulator(Match m)
+		private string GetValueMethodMatchEvaluator(Match m)
 		{
-			string indexerName = m.Groups[1].Value;
+			string methodName = m.Groups[1].Value;
 			Type[] paramTypes = null;
 			Object[] paramValues = null;
 			try
@@ -237,13 +237,13 @@ namespace Se.AlteTec.Data
 			Type dataType = _dataObject.GetType();
 			MethodInfo[] methods = dataType.GetMethods();
 			MethodInfo foundMethod = null;
-			foreach (MethodInfo m2 in methods)
+			foreach (MethodInfo method in methods)
 			{
-				if (m2.Name == indexerName)
+				if (method.Name == methodName)
 				{
 					//Name matches, check params
 					bool success = true;
-					ParameterInfo[] ps = m2.GetParameters();
+					ParameterInfo[] ps = method.GetParameters();
 					if (ps.Length == paramTypes.Length)
 					{
 						for (int i = 0; i < ps.Length; i++)
@@ -264,7 +264,7 @@ namespace Se.AlteTec.Data
 								}
 								return "[BindDataString:Multiple matches for method[" + paramList + "]]";
 							}
-							foundMethod = m2;	//Gotcha
+							foundMethod = method;	//Gotcha
 						}
 					}
 				}
@@ -290,7 +290,7 @@ namespace Se.AlteTec.Data
 		/// Resolves the first dotted segment as a property. For a HashtableString the segment is
 		/// used as a key and its value is the result, so no further path is followed.
 		/// </summary>
-		private string GetValuePropertyMatchEvaulator(Match m)
+		private string GetValuePropertyMatchEvaluator(Match m)
 		{
 			string text = m.Groups[1].Value;
 			if (text.Length == 0)
@@ -325,7 +325,7 @@ namespace Se.AlteTec.Data
 		/// Binds "&lt;%#Container.DataItem[args].Rest%&gt;": the indexer value is either written
 		/// with ToString or used as data for a nested "&lt;%#Rest%&gt;" template.
 		/// </summary>
-		private string BindDataIndexerMatchEvaulator(Match m)
+		private string BindDataIndexerMatchEvaluator(Match m)
 		{
 			string indexerName = "Item";
 			Type[] paramTypes = null;
@@ -413,7 +413,7 @@ namespace Se.AlteTec.Data
 		/// Text inside the tags is used untrimmed, so "&lt;%# Name %&gt;" looks for a property
 		/// named with spaces and is not found.
 		/// </summary>
-		private string BindDataPropertyMatchEvaulator(Match m)
+		private string BindDataPropertyMatchEvaluator(Match m)
 		{
 			string text = m.Groups[1].Value;
 			if (text.Length == 0)

@@ -170,8 +170,7 @@ namespace Se.AlteTec.Drawing
 
 		public static Font ParseFont(HashtableString styles)
 		{
-			Font defaultFont = Control.DefaultFont;
-			return ParseFont(styles, defaultFont);
+			return ParseFont(styles, Control.DefaultFont);
 		}
 		/// <summary>
 		/// Reads CSS-like keys. Any key that is missing or cannot be parsed falls back to the
@@ -210,14 +209,14 @@ namespace Se.AlteTec.Drawing
 			string fontSizeString = styles["font-size"];
 			float fontSize = StringUtil.ToFloat(fontSizeString, defaultFont.Size);
 
-			FontStyle oldStyle = FontStyle.Regular;
+			FontStyle style = FontStyle.Regular;
 			string fontStyleString = styles["font-weight", ""].ToLower();
-			oldStyle |= fontStyleString == "bold"
+			style |= fontStyleString == "bold"
 				|| (fontStyleString != "normal" && defaultFont.Bold) ?
 				FontStyle.Bold : FontStyle.Regular;
 
 			fontStyleString = styles["font-style", ""].ToLower();
-			oldStyle |= fontStyleString == "italic"
+			style |= fontStyleString == "italic"
 				|| (fontStyleString != "normal" && defaultFont.Italic) ?
 				FontStyle.Italic : FontStyle.Regular;
 
@@ -228,28 +227,28 @@ namespace Se.AlteTec.Drawing
 
 			// Decorations start from the default font; "none" clears both, and a later token can
 			// add one back.
-			oldStyle |= defaultFont.Underline ? FontStyle.Underline : FontStyle.Regular;
-			oldStyle |= defaultFont.Strikeout ? FontStyle.Strikeout : FontStyle.Regular;
-			foreach (string tDeco in textDecorationTokens)
+			style |= defaultFont.Underline ? FontStyle.Underline : FontStyle.Regular;
+			style |= defaultFont.Strikeout ? FontStyle.Strikeout : FontStyle.Regular;
+			foreach (string decoration in textDecorationTokens)
 			{
-				switch (tDeco.ToLower())
+				switch (decoration.ToLower())
 				{
 					case "none":
-						oldStyle &= ~(FontStyle.Underline);
-						oldStyle &= ~(FontStyle.Strikeout);
+						style &= ~(FontStyle.Underline);
+						style &= ~(FontStyle.Strikeout);
 						break;
 					case "underline":
-						oldStyle |= FontStyle.Underline;
+						style |= FontStyle.Underline;
 						break;
 					case "line-through":
-						oldStyle |= FontStyle.Strikeout;
+						style |= FontStyle.Strikeout;
 						break;
 				}
 			}
 
 			string wordSpacing = styles["word-spacing"];
 			string letterSpacing = styles["letter-spacing"];
-			return new Font(fontFamily, fontSize, oldStyle);
+			return new Font(fontFamily, fontSize, style);
 		}
 
 		/// <summary>
@@ -271,16 +270,16 @@ namespace Se.AlteTec.Drawing
 				styles["font-size"] = "" + font.Size;
 				styles["font-weight"] = font.Bold ? "bold" : "normal";
 				styles["font-style"] = font.Italic ? "italic" : "normal";
-				string tDecos = "";
-				if (font.Strikeout) tDecos += "line-through";
+				string decorations = "";
+				if (font.Strikeout) decorations += "line-through";
 				if (font.Underline)
 				{
-					if (tDecos.Length > 0)
-						tDecos += ", ";
-					tDecos += "underline";
+					if (decorations.Length > 0)
+						decorations += ", ";
+					decorations += "underline";
 				}
-				if (tDecos.Length == 0) tDecos = "none";
-				styles["text-decoration"] = tDecos;
+				if (decorations.Length == 0) decorations = "none";
+				styles["text-decoration"] = decorations;
 			}
 		}
 	}

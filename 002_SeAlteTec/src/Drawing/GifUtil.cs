@@ -50,11 +50,11 @@ namespace Se.AlteTec.Drawing
 				img = new Bitmap(ms);
 			}
 
-			Bitmap newbmp = new Bitmap(
+			Bitmap indexedImage = new Bitmap(
 				img.Width, img.Height, PixelFormat.Format8bppIndexed);
 
 			int index = 0;
-			ColorPalette pal = newbmp.Palette;
+			ColorPalette palette = indexedImage.Palette;
 			int indexOfTransparent = -1;
 			foreach (Color c in img.Palette.Entries)
 			{
@@ -76,19 +76,19 @@ namespace Se.AlteTec.Drawing
 						indexOfTransparent = index;
 				}
 				
-				pal.Entries[index++] = Color.FromArgb(a, c);
+				palette.Entries[index++] = Color.FromArgb(a, c);
 			}
-			newbmp.Palette = pal;
+			indexedImage.Palette = palette;
 
 			BitmapData srcBits = img.LockBits(
 				new Rectangle(0, 0, img.Width, img.Height),
 				ImageLockMode.ReadOnly,
 				img.PixelFormat);
 
-			BitmapData dstBits = newbmp.LockBits(
-				new Rectangle(0, 0, newbmp.Width, newbmp.Height),
+			BitmapData dstBits = indexedImage.LockBits(
+				new Rectangle(0, 0, indexedImage.Width, indexedImage.Height),
 				ImageLockMode.WriteOnly,
-				newbmp.PixelFormat);
+				indexedImage.PixelFormat);
 
 			unsafe
 			{
@@ -102,7 +102,7 @@ namespace Se.AlteTec.Drawing
 						// the picture ends up with a single transparent index.
 						if (colorIndex != indexOfTransparent)
 						{
-							Color c = pal.Entries[colorIndex];
+							Color c = palette.Entries[colorIndex];
 							if (c.A == 0)
 								colorIndex = (byte)indexOfTransparent;
 						}
@@ -113,13 +113,12 @@ namespace Se.AlteTec.Drawing
 			}
 
 			img.UnlockBits(srcBits);
-			newbmp.UnlockBits(dstBits);
+			indexedImage.UnlockBits(dstBits);
 			img.Dispose();
 			// the bitmap read from ms needed it until now
 			if (ms != null)
 				ms.Close();
-			img = newbmp;
-			return img;
+			return indexedImage;
 		}
 
 		/// <summary>
@@ -136,7 +135,7 @@ namespace Se.AlteTec.Drawing
 		{
 			Bitmap img = new Bitmap(10, 10);
 			Graphics g = Graphics.FromImage(img);
-			SizeF siz = g.MeasureString(text, font);
+			SizeF size = g.MeasureString(text, font);
 			g.Dispose();
 			img.Dispose();
 
@@ -146,8 +145,8 @@ namespace Se.AlteTec.Drawing
 
 			brush = new SolidBrush(foregroundColor);
 			img = new Bitmap(
-				(int)(siz.Width + 7),
-				(int)(siz.Height + 7)
+				(int)(size.Width + 7),
+				(int)(size.Height + 7)
 				);
 			g = Graphics.FromImage(img);
 

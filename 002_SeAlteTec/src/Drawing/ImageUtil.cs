@@ -181,32 +181,32 @@ namespace Se.AlteTec.Drawing {
 
 			int edgeCode = edgeColor.ToArgb();
 
-			int cropped15;
+			int edge;
 
 			// Find left part
-			cropped15 = -1;
+			edge = -1;
 			// Scans columns left to right; the loop conditions stop at the first column holding a
 			// non-edge pixel.
-			for (int i=0; cropped15 == -1 && i<img.Width; i++) {
-				for (int j=0; cropped15 == -1 && j<img.Height; j++) {
+			for (int i=0; edge == -1 && i<img.Width; i++) {
+				for (int j=0; edge == -1 && j<img.Height; j++) {
 					if (img.GetPixel(i, j).ToArgb() != edgeCode) {
-						cropped15 = i;
-						if (cropped15 != cropRegion.X) {
+						edge = i;
+						if (edge != cropRegion.X) {
 							cropped = true;
-							cropRegion.X = cropped15;
+							cropRegion.X = edge;
 						}
 					}
 				}
 			}
 
 			// Find top
-			cropped15 = -1;
-			for (int i=0; cropped15 == -1 && i<img.Height; i++) {
-				for (int j=0; cropped15 == -1 && j<img.Width; j++) {
+			edge = -1;
+			for (int i=0; edge == -1 && i<img.Height; i++) {
+				for (int j=0; edge == -1 && j<img.Width; j++) {
 					if (img.GetPixel(j, i).ToArgb() != edgeCode) {
-						cropped15 = i;
-						if (cropped15 != cropRegion.Y) {
-							cropRegion.Y = cropped15;
+						edge = i;
+						if (edge != cropRegion.Y) {
+							cropRegion.Y = edge;
 							cropped = true;
 						}
 					}
@@ -214,15 +214,15 @@ namespace Se.AlteTec.Drawing {
 			}
 
 			// Find right
-			cropped15 = -1;
+			edge = -1;
 			// Right is exclusive, hence i + 1, and the width is measured from the left found
 			// above, so the left scan must run first.
-			for (int i=img.Width - 1; cropped15 == -1 && i>=0; i--) {
-				for (int j=0; cropped15 == -1 && j<img.Height; j++) {
+			for (int i=img.Width - 1; edge == -1 && i>=0; i--) {
+				for (int j=0; edge == -1 && j<img.Height; j++) {
 					if (img.GetPixel(i, j).ToArgb() != edgeCode) {
-						cropped15 = i + 1;
-						if (cropped15 - cropRegion.X != cropRegion.Width) {
-							cropRegion.Width = cropped15 - cropRegion.X;
+						edge = i + 1;
+						if (edge - cropRegion.X != cropRegion.Width) {
+							cropRegion.Width = edge - cropRegion.X;
 							cropped = true;
 						}
 					}
@@ -230,14 +230,14 @@ namespace Se.AlteTec.Drawing {
 			}
 
 			// Find bottom
-			cropped15 = -1;
+			edge = -1;
 			// Same as the right scan, using the top found earlier; top must come before bottom.
-			for (int i=img.Height - 1; cropped15 == -1 && i>=0; i--) {
-				for (int j=0; cropped15 == -1 && j < img.Width; j++) {
+			for (int i=img.Height - 1; edge == -1 && i>=0; i--) {
+				for (int j=0; edge == -1 && j < img.Width; j++) {
 					if (img.GetPixel(j, i).ToArgb() != edgeCode) {
-						cropped15 = i + 1;
-						if (cropped15 - cropRegion.Y != cropRegion.Height) {
-							cropRegion.Height = cropped15 - cropRegion.Y;
+						edge = i + 1;
+						if (edge - cropRegion.Y != cropRegion.Height) {
+							cropRegion.Height = edge - cropRegion.Y;
 							cropped = true;
 						}
 					}
@@ -299,8 +299,7 @@ namespace Se.AlteTec.Drawing {
 				if (named.IsKnownColor) {
 					return named;
 				}
-			} catch (Exception e) {
-				string devnull = e.Message;
+			} catch (Exception) {
 			}
 
 			return Color.Empty;
@@ -407,8 +406,7 @@ namespace Se.AlteTec.Drawing {
 			data = datapost;
 
 			// With no colour token the brush is built from Color.Empty.
-			Brush b = new SolidBrush(col);
-			return b;
+			return new SolidBrush(col);
 		}
 
 		public static DashStyle ParseDashStyle(string val) {
@@ -450,8 +448,7 @@ namespace Se.AlteTec.Drawing {
 			for (int i = 0; i < col.Length; ++i) {
 				// Entries that fail to parse become Color.Empty, so the result has the same length
 				// as the input.
-				Color c = ParseColor(strColors[i]);
-				col[i] = c;
+				col[i] = ParseColor(strColors[i]);
 
 			}
 			return col;
@@ -495,8 +492,8 @@ namespace Se.AlteTec.Drawing {
 		/// <returns>the scaled size</returns>
 		public static SizeF ScaleToFit(SizeF size, SizeF sizeToFit, bool keepProportions) {
 			// A zero source dimension gives an infinite scale; no guard is applied.
-			float scaleX = (float)(sizeToFit.Width / size.Width);
-			float scaleY = (float)(sizeToFit.Height / size.Height);
+			float scaleX = sizeToFit.Width / size.Width;
+			float scaleY = sizeToFit.Height / size.Height;
 			if (keepProportions) {
 				// The smaller factor makes both axes fit. Example: 200x100 into 100x100 gives
 				// scales 0.5 and 1, so the result is 100x50.
@@ -510,10 +507,9 @@ namespace Se.AlteTec.Drawing {
 		public static RectangleF Combine(RectangleF a, RectangleF b) {
 			float left = Math.Min(a.X, b.X);
 			float top = Math.Min(a.Y, b.Y);
-			// These hold the width and height of the union, not right and bottom coordinates.
-			float right = Math.Max(a.Right, b.Right) - left;
-			float bottom = Math.Max(a.Bottom, b.Bottom) - top;
-			return new RectangleF(left, top, right, bottom);
+			float width = Math.Max(a.Right, b.Right) - left;
+			float height = Math.Max(a.Bottom, b.Bottom) - top;
+			return new RectangleF(left, top, width, height);
 		}
 
 	}

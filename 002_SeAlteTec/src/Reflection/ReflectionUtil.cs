@@ -132,8 +132,7 @@ namespace Se.AlteTec.Reflection
 				return null;
 			}
 			MethodBase callingMethod = callingFrame.GetMethod();
-			Type callingType = callingMethod.ReflectedType;
-			return callingType;
+			return callingMethod.ReflectedType;
 		}
 
 		/// <summary>

@@ -243,16 +243,16 @@ namespace Se.AlteTec.Text
                 {
                     // A zero RegexOptions on a rule means it inherits the tokenizer-wide
                     // GroupOptions.
-                    RegexOptions tmpGroupOptions = (grToken.RegexOptions == 0 ? GroupOptions : grToken.RegexOptions);
+                    RegexOptions groupOptions = (grToken.RegexOptions == 0 ? GroupOptions : grToken.RegexOptions);
                     if (grToken.GroupingExpression != null)
                     {
                         // Wrapping the pattern in a non-capturing group keeps any alternation
                         // inside the user pattern from escaping the expression.
                         string groupExpression = "(?:" + grToken.GroupingExpression + ")";
-                        MatchCollection groupExpresionMatches = Regex.Matches(Source, groupExpression, tmpGroupOptions);
+                        MatchCollection groupExpressionMatches = Regex.Matches(Source, groupExpression, groupOptions);
                         // The rule is passed in so that whole-group matches come back as complete
                         // group tokens; start and end matches are passed null.
-                        TokenizerTokenList foundTokens = ParseMatches(groupExpresionMatches, grToken);
+                        TokenizerTokenList foundTokens = ParseMatches(groupExpressionMatches, grToken);
                         foreach (TokenizerToken tok in foundTokens)
                         {
                             tok.GroupingToken = grToken;
@@ -263,8 +263,8 @@ namespace Se.AlteTec.Text
                     else
                     {
                         string startExpression = "(?:" + grToken.StartTokenExpression + ")";
-                        MatchCollection starTokenExpresionMatches = Regex.Matches(Source, startExpression, tmpGroupOptions);
-                        TokenizerTokenList foundTokens = ParseMatches(starTokenExpresionMatches, null);
+                        MatchCollection startTokenExpressionMatches = Regex.Matches(Source, startExpression, groupOptions);
+                        TokenizerTokenList foundTokens = ParseMatches(startTokenExpressionMatches, null);
                         foreach (TokenizerToken tok in foundTokens)
                         {
                             tok.GroupingToken = grToken;
@@ -276,8 +276,8 @@ namespace Se.AlteTec.Text
                         if (foundTokens.Count > 0)
                         {
                             string endExpression = "(?:" + grToken.EndTokenExpression + ")";
-                            MatchCollection endTokenExpresionMatches = Regex.Matches(Source, endExpression, tmpGroupOptions);
-                            foundTokens = ParseMatches(endTokenExpresionMatches, null);
+                            MatchCollection endTokenExpressionMatches = Regex.Matches(Source, endExpression, groupOptions);
+                            foundTokens = ParseMatches(endTokenExpressionMatches, null);
                             foreach (TokenizerToken tok in foundTokens)
                             {
                                 tok.GroupingToken = grToken;
@@ -311,9 +311,9 @@ namespace Se.AlteTec.Text
             // parse. This makes a parse non-reentrant on one instance.
             lastCompletedGroupEndIndex = 0;
             lastCompletedGroupIndex = -1;
-            TokenizerGroupTokenList rt = new TokenizerGroupTokenList(null);
-            FindRelatedGroupTokenAndPopulateList(rt, foundGroupTokens, 0,null,0);
-            return rt;
+            TokenizerGroupTokenList groups = new TokenizerGroupTokenList(null);
+            FindRelatedGroupTokenAndPopulateList(groups, foundGroupTokens, 0,null,0);
+            return groups;
         }
 
         private static StringTokenizer _defaultGroupingTokenizer = null;

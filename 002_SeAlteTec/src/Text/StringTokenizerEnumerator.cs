@@ -84,12 +84,12 @@ namespace Se.AlteTec.Text
 
 		public bool MoveNext()
 		{
-			int nextGrouptIndex;
+			int nextGroupIndex;
 			// Skips groups that begin inside text that has already been produced. A result of -1
 			// (no more groups) stops the loop, because -1 is always below LastEndIndex.
-			while ((nextGrouptIndex = NextGroupIndex)<LastEndIndex) 
+			while ((nextGroupIndex = NextGroupIndex)<LastEndIndex) 
 			{
-				if (nextGrouptIndex < 0)
+				if (nextGroupIndex < 0)
 					break;
 				GroupPosition ++;
 			}
@@ -103,18 +103,18 @@ namespace Se.AlteTec.Text
 			}
 
 	
-			if (nextGrouptIndex > -1)
+			if (nextGroupIndex > -1)
 			{
 				// A group wins when it starts before the next token. When both start at the same
 				// offset, the token is returned first.
-				if (nextTokenIndex == -1 || nextGrouptIndex < nextTokenIndex)
+				if (nextTokenIndex == -1 || nextGroupIndex < nextTokenIndex)
 				{
-					if (LastEndIndex < nextGrouptIndex)
+					if (LastEndIndex < nextGroupIndex)
 					{
 						// Text between the last output and the next group becomes its own piece,
 						// so the pieces joined in order rebuild the source.
-						_currentToken = new ItemToken(LastEndIndex, nextGrouptIndex - LastEndIndex, Tokenizer.Source );
-						LastEndIndex = nextGrouptIndex;
+						_currentToken = new ItemToken(LastEndIndex, nextGroupIndex - LastEndIndex, Tokenizer.Source );
+						LastEndIndex = nextGroupIndex;
 						return true;
 					}
 					else

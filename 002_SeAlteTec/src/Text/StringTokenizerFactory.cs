@@ -46,8 +46,7 @@ namespace Se.AlteTec.Text
         {
             // The GroupTokens instance is passed by reference, so all tokenizers from this factory
             // share it, and editing it clears every one of their caches.
-            StringTokenizer tokenizer = new StringTokenizer(source, delimiters, DelimiterOptions, GroupTokens, GroupOptions, IncludeWhiteSpaceInDelimiters);
-            return tokenizer;
+            return new StringTokenizer(source, delimiters, DelimiterOptions, GroupTokens, GroupOptions, IncludeWhiteSpaceInDelimiters);
         }
 
         public static StringTokenizerFactory CreateGenericStringTokenizerFactory()

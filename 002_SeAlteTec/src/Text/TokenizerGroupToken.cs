@@ -817,15 +817,15 @@ namespace Se.AlteTec.Text
         {
             if (startIndex>endIndex)
             {
-                throw new ArgumentOutOfRangeException("startIndex",(object)startIndex,"startIndex is greater than endIndex:"+endIndex);
+                throw new ArgumentOutOfRangeException("startIndex",startIndex,"startIndex is greater than endIndex:"+endIndex);
             }
             if (startIndex < Index || startIndex > EndIndex)
             {
-                throw new ArgumentOutOfRangeException("startIndex", (object)startIndex, "startIndex out of range, can be between " + Index + " and " + EndIndex);
+                throw new ArgumentOutOfRangeException("startIndex", startIndex, "startIndex out of range, can be between " + Index + " and " + EndIndex);
             }
             if (endIndex < Index || endIndex > EndIndex)
             {
-                throw new ArgumentOutOfRangeException("endIndex", (object)endIndex, "endIndex out of range, can be between " + Index + " and " + EndIndex );
+                throw new ArgumentOutOfRangeException("endIndex", endIndex, "endIndex out of range, can be between " + Index + " and " + EndIndex );
             }
             string value = "";
             // A replaced whole Value takes priority over all inner and child edits, and it is

@@ -44,7 +44,7 @@ namespace Se.AlteTec.Text
                 return InnerList.Add(tokenizerToken);
 
 
-            int i = 0;
+            int lastEndIndex = 0;
 
             TokenizerToken lastItem;
 
@@ -54,21 +54,21 @@ namespace Se.AlteTec.Text
                 // The common case is a token that starts at or after the end of the last item, and
                 // it is appended directly. Example: the last item covers 3..7 and the new token
                 // starts at 7, so it is appended.
-                i = lastItem.EndIndex;
+                lastEndIndex = lastItem.EndIndex;
             }
             
-            if (tokenizerToken.Index >= i)
+            if (tokenizerToken.Index >= lastEndIndex)
                 return base.List.Add(tokenizerToken);
 
             // Otherwise a gap between existing tokens is searched for; there is no gap when the
             // new token overlaps one.
-            int i1 = GetInsertIndex(tokenizerToken.Index, tokenizerToken.EndIndex);
-            if (i1 == -1)
+            int insertIndex = GetInsertIndex(tokenizerToken.Index, tokenizerToken.EndIndex);
+            if (insertIndex == -1)
             {
                 throw new ArgumentOutOfRangeException("tokenizerToken", "The token is overlapping existing tokens in the list. unable to enter it in the list.");
             }
-            Insert(i1,tokenizerToken);
-            return i1;
+            Insert(insertIndex,tokenizerToken);
+            return insertIndex;
         }
 
         public void AddRange(TokenizerTokenList list)

@@ -724,7 +724,7 @@ namespace Se.AlteTec.Web
                         {
                             foreach (string key in DisableVirtualPathStartingWith.Keys)
                             {
-                                if (vPath.StartsWith(key.ToString().ToLower()))
+                                if (vPath.StartsWith(key.ToLower()))
                                 {
                                     EncodeDisabled = true;
                                     break;
@@ -735,7 +735,7 @@ namespace Se.AlteTec.Web
                         {
                             foreach (string key in DisableVirtualPathEndingWith.Keys)
                             {
-                                if (vPath.EndsWith(key.ToString().ToLower()))
+                                if (vPath.EndsWith(key.ToLower()))
                                 {
                                     EncodeDisabled = true;
                                     break;
@@ -748,7 +748,7 @@ namespace Se.AlteTec.Web
                             foreach (string key in DisableParam.Keys)
                             {
                                 if (application.Context.Request.QueryString[key] != null && 
-                                    ((DisableParam[key] != null && DisableParam[key].Length == 0) || (application.Context.Request.QueryString[key].ToString().ToLower() == DisableParam[key].ToLower()) ))
+                                    ((DisableParam[key] != null && DisableParam[key].Length == 0) || (application.Context.Request.QueryString[key].ToLower() == DisableParam[key].ToLower()) ))
                                 {
                                     EncodeDisabled = true;
                                     break;
@@ -873,20 +873,20 @@ namespace Se.AlteTec.Web
             // file set it reads the whole file, and a missing file throws.
             if(LoggingEnabled)
             {
-                using (StreamReader sw = new StreamReader(LogFileName))
+                using (StreamReader reader = new StreamReader(LogFileName))
                 {
-                    return sw.ReadToEnd();
+                    return reader.ReadToEnd();
                 }
             }
             else
             {
                 if (_lastLogEntries != null && _lastLogEntries.Count > 0)
                 {
-                    object[] itms = _lastLogEntries.ToArray();
+                    object[] entries = _lastLogEntries.ToArray();
                     StringBuilder log = new StringBuilder();
-                    for (int i = 0; i < itms.Length; i++)
+                    for (int i = 0; i < entries.Length; i++)
                     {
-                        log.Append(itms[i].ToString());
+                        log.Append(entries[i].ToString());
                     }
                     return log.ToString();
                 }

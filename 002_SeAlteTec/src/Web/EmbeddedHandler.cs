@@ -130,8 +130,7 @@ namespace Se.AlteTec.Web
 				{
 					try
 					{
-						string fontString = Config["Font"];
-						_textFont = FontUtil.ParseFont(fontString);
+						_textFont = FontUtil.ParseFont(Config["Font"]);
 					}
 					catch
 					{}
@@ -247,10 +246,10 @@ namespace Se.AlteTec.Web
 		private string GetContentType(string filename)
 		{
 			string[] split = filename.Split(new Char[]{'.'});
-			string tempType = split[split.Length-1];
+			string extension = split[split.Length-1];
 			string type = null;
 
-			switch (tempType.ToLower())
+			switch (extension.ToLower())
 			{
 				case "gif" :
 					type ="image/gif";
@@ -361,10 +360,10 @@ namespace Se.AlteTec.Web
 			{
 				if (assemblyName != null && typeName != null)
 				{
-					EmbeddedTypes tempType = EmbeddedTypes.Object;
+					EmbeddedTypes embeddedType = EmbeddedTypes.Object;
 					if (typeName.EndsWith(".js")) 
 					{
-						tempType = EmbeddedTypes.JavaScript;
+						embeddedType = EmbeddedTypes.JavaScript;
 					}
 					Assembly asm = Assembly.Load(assemblyName);
 
@@ -387,7 +386,7 @@ namespace Se.AlteTec.Web
 						response.Expires = 1440;
 						response.ContentType = contentType;
 				
-						switch(tempType)
+						switch(embeddedType)
 						{
 							case EmbeddedTypes.JavaScript:
 								string js = GetScript(typeName, asm);
@@ -537,7 +536,7 @@ namespace Se.AlteTec.Web
 				return false;
 			}
 
-			bool suceeded = true;
+			bool succeeded = true;
 			string result;
 			try
 			{
@@ -596,16 +595,16 @@ namespace Se.AlteTec.Web
 					// Check if the method exist
 					default:
 						// Find the method by the name from the client, among this library's own types only
-						MethodInfo memInfo = type.GetMethod(cmdName, BindingFlags.Public | BindingFlags.Static);
+						MethodInfo method = type.GetMethod(cmdName, BindingFlags.Public | BindingFlags.Static);
 						// See if it exist
-						if (memInfo == null || type.Assembly != typeof(EmbeddedHandler).Assembly)
+						if (method == null || type.Assembly != typeof(EmbeddedHandler).Assembly)
 						{
 							// Ouch, failed.
 							// ERROR: METHOD Not found
 							throw new ArgumentException(string.Format("Method named {0} was not found", cmdName));
 						}
 						// We are proccing the command, lets invoke it and wait for the reply
-						object resultValue = memInfo.Invoke(null, null);
+						object resultValue = method.Invoke(null, null);
 						// See if the return value was null
 						if(resultValue == null)
 						{
@@ -624,10 +623,10 @@ namespace Se.AlteTec.Web
 			catch(Exception e)
 			{
 				result = string.Format("Exception using type {0} and command {1}{2}{3}{4}{5}", typeName, cmdName, Environment.NewLine, e.Message, Environment.NewLine, e.StackTrace);
-				suceeded = false;
+				succeeded = false;
 			}
 			context.Response.Clear();
-			context.Response.StatusCode = suceeded ? 200 : 500;
+			context.Response.StatusCode = succeeded ? 200 : 500;
 			context.Response.ContentType = "text/plain";
 			context.Response.Write(result);
 			context.Response.Flush();

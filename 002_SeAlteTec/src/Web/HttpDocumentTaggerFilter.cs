@@ -12,7 +12,7 @@ namespace Se.AlteTec.Web
 	public class HttpDocumentTaggerFilter : HttpOutputFilter
 	{
 
-		private StreamWriter s_stream;
+		private StreamWriter writer;
 		
 		//server object for execution of taghandlers
 		private HttpServerUtility server;
@@ -40,7 +40,7 @@ namespace Se.AlteTec.Web
 			this.encoding = encoding;
 			this.decoder = encoding.GetDecoder();
 			this.server=server;
-			s_stream = new StreamWriter(baseStream, encoding);
+			writer = new StreamWriter(baseStream, encoding);
 			this.TagPosition = position;
 			this.TagText = text;
 		}
@@ -67,7 +67,7 @@ namespace Se.AlteTec.Web
 		public override void Close() 
 		{
 			Flush();
-			s_stream.Close();
+			writer.Close();
 		}
 
 		/// <summary>
@@ -77,7 +77,7 @@ namespace Se.AlteTec.Web
 		public override void Flush() 
 		{
 			ParseData();
-			s_stream.Flush();
+			writer.Flush();
 		}
 
 		/// <summary>
@@ -98,21 +98,21 @@ namespace Se.AlteTec.Web
 					{
 						if (tagLocation > 0)
 						{
-							s_stream.Write(str.Substring(0,tagLocation));
+							writer.Write(str.Substring(0,tagLocation));
 						}
-						s_stream.Write(TagText);
+						writer.Write(TagText);
 						if(tagLocation < str.Length)
 						{
-							s_stream.Write(str.Substring(tagLocation));
+							writer.Write(str.Substring(tagLocation));
 						}
 					}
 					else
 					{
-						s_stream.Write(str); //faulttollerance, no body end tag found, no tag.
+						writer.Write(str); //faulttollerance, no body end tag found, no tag.
 					}
 					break;
 				default :
-					this.s_stream.Write(str);
+					this.writer.Write(str);
 					break;
 			}
 			this.str.Remove(0, this.str.Length);
