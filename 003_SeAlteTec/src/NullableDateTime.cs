@@ -198,8 +198,7 @@ namespace Se.AlteTec {
             if (val == null || val.Trim().Length == 0) {
                 return new NullableDateTime();
             }
-            DateTime tmp = DateTime.ParseExact(val, format, formatProvider);
-            return new NullableDateTime(tmp);
+            return new NullableDateTime(DateTime.ParseExact(val, format, formatProvider));
         }
         #endregion
 

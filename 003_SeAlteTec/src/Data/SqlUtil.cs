@@ -1007,7 +1007,6 @@ namespace Se.AlteTec.Data
                                 }
                                 else
                                 {
-                                    string msg = sqlEx.Message;
                                     throw new System.ApplicationException("Section: " + sectionDescription + Environment.NewLine + "Query:" + Environment.NewLine + query + Environment.NewLine, sqlEx);
                                 }
                             }
@@ -1033,7 +1032,6 @@ namespace Se.AlteTec.Data
             }
             catch (Exception ex)
             {
-                string msg = ex.Message;
                 // Rethrowing with throw ex resets the stack trace to this line.
                 throw ex;
             }
@@ -1210,7 +1208,6 @@ namespace Se.AlteTec.Data
             }
             catch (Exception ex)
             {
-                string msg = ex.Message;
                 throw ex;
             }
             finally
@@ -1234,12 +1231,10 @@ namespace Se.AlteTec.Data
                 // Same ownership as GetScalarIntValue: the connection must arrive closed and is
                 // closed again afterwards.
                 cmd.Connection.Open();
-                int result = cmd.ExecuteNonQuery();
-                return result;
+                return cmd.ExecuteNonQuery();
             }
             catch (Exception ex)
             {
-                 string msg = ex.Message;
                 throw ex;
             }
             finally

@@ -364,20 +364,20 @@ namespace Se.AlteTec.Event
 			if ( (PossibleAnswers & QuestionAnswer.Cancel) > 0 )
 				CreateButton( mb, "Cancel", QuestionAnswer.Cancel );
 
-			string sAnswer = mb.Show( owner );
+			string answer = mb.Show( owner );
 			// The returned string is parsed back into QuestionAnswer, which relies on each
 			// button's value being the enum member name set in CreateButton.
-			Answer = (QuestionAnswer) Enum.Parse( typeof(QuestionAnswer), sAnswer );
+			Answer = (QuestionAnswer) Enum.Parse( typeof(QuestionAnswer), answer );
 		}
 
 		private void CreateButton( Windows.Forms.MessageBoxEx mb, string text, QuestionAnswer answer )
 		{
-			Windows.Forms.MessageBoxExButton yesButton = new Windows.Forms.MessageBoxExButton();
-			yesButton.Text = text;
+			Windows.Forms.MessageBoxExButton button = new Windows.Forms.MessageBoxExButton();
+			button.Text = text;
 			// The answer name is stored as the button value so Enum.Parse can map the click back
 			// to the answer.
-			yesButton.Value = answer.ToString();
-			mb.AddButton( yesButton );
+			button.Value = answer.ToString();
+			mb.AddButton( button );
 		}
 	}
 

@@ -228,14 +228,14 @@ namespace Se.AlteTec.Threading
 				// Finds the level with this name in the chain or appends a new one at its end.
 				// Methods with the same name share a level.
 				if (Name.Equals(name)) return this;
-				LocalProgress cp = ChildProgress;
+				LocalProgress child = ChildProgress;
 				LocalProgress last = this;
-				while (cp != null)
+				while (child != null)
 				{
-					if (cp.Name.Equals(name))
-						return cp;
-					last = cp;
-					cp = cp.ChildProgress;
+					if (child.Name.Equals(name))
+						return child;
+					last = child;
+					child = child.ChildProgress;
 				}
 				last.ChildProgress = new LocalProgress(last, name);
 				return last.ChildProgress;
@@ -253,8 +253,7 @@ namespace Se.AlteTec.Threading
 
 			public int AdvanceLocalProgress()
 			{
-				int dest = LocalValue + 1;
-				return SetLocalProgress(dest);
+				return SetLocalProgress(LocalValue + 1);
 			}
 
 			public void SetCurrentStepValue(int step)
@@ -268,7 +267,7 @@ namespace Se.AlteTec.Threading
 				_stepValue = 1.0 * step / Max;
 			}
 
-			public static LocalProgress GetLocalProgress(ref LocalProgress _progress)
+			public static LocalProgress GetLocalProgress(ref LocalProgress progress)
 			{
 				StackTrace trace = new StackTrace();
 				// Frame 0 is this method and frame 1 is the public wrapper, so frame 2 is the
@@ -276,12 +275,12 @@ namespace Se.AlteTec.Threading
 				// owning method.
 				StackFrame frame = trace.GetFrame(2);
 				string name = frame.GetMethod().Name;
-				if (_progress == null) 
+				if (progress == null) 
 				{
-					_progress = new LocalProgress(null,name);
-					return _progress;
+					progress = new LocalProgress(null,name);
+					return progress;
 				}
-				return _progress.GetChildProgress(name);
+				return progress.GetChildProgress(name);
 
 			}
 

@@ -488,7 +488,7 @@ namespace Se.AlteTec.Xml
 		/// </summary>
 		private static bool IsMatch(XmlNode a, XmlNode b, string[] ignoreAttributeNames)
 		{
-			// Check to make sure nothing in the new node "node2" conflicts
+			// Check to make sure nothing in the new node conflicts
 			foreach(XmlAttribute attr in a.Attributes)
 			{
 				// Check if the attribute name should be ignored...
@@ -504,9 +504,9 @@ namespace Se.AlteTec.Xml
 				}
 				if( !skipCheck )
 				{
-					string strVal1 = XmlUtil.GetAttributeValue(a, attr.Name);
-					string strVal2 = XmlUtil.GetAttributeValue(b, attr.Name);
-					if( strVal1 != strVal2 )
+					string aValue = XmlUtil.GetAttributeValue(a, attr.Name);
+					string bValue = XmlUtil.GetAttributeValue(b, attr.Name);
+					if( aValue != bValue )
 						return false;
 				}
 			}
@@ -666,26 +666,26 @@ namespace Se.AlteTec.Xml
 			// Each element child of src is matched to the first dest node with the same name whose
 			// attributes match, apart from ignored ones, and is merged recursively; text and other
 			// node types are skipped.
-			foreach(XmlNode node2 in src.ChildNodes)
+			foreach(XmlNode srcNode in src.ChildNodes)
 			{
-				MergeNodeHelper	helper = new MergeNodeHelper(node2);
-				if( node2.NodeType == XmlNodeType.Element)
+				MergeNodeHelper	helper = new MergeNodeHelper(srcNode);
+				if( srcNode.NodeType == XmlNodeType.Element)
 				{
-					// Find all nodes with name equal to node2.Name
+					// Find all nodes with name equal to srcNode.Name
 					// in 'dest' xml tree.
-					XmlNodeList	nodeList1 = SelectMatchingNodes(dest, node2);
+					XmlNodeList	destNodes = SelectMatchingNodes(dest, srcNode);
 
 					// if we found any matching nodes, go through all
 					// them and try to find a perfectly matching node
 					bool		matchFound = false;
-					foreach(XmlNode node1 in nodeList1)
+					foreach(XmlNode destNode in destNodes)
 					{
-						bool		match = IsMatch(node2, node1, helper.IgnoreAttributeNames);
+						bool		match = IsMatch(srcNode, destNode, helper.IgnoreAttributeNames);
 						if( match )
 						{
 							// A failed recursive merge drops this candidate and the next match is
 							// tried; value attributes are only copied after a successful merge.
-							if( MergeXml(node1, node2) )
+							if( MergeXml(destNode, srcNode) )
 							{
 								if( helper.ShouldUpdateValues )
 								{
@@ -699,18 +699,18 @@ namespace Se.AlteTec.Xml
 											// which we set value attribute on, we set the attribute
 											// to the old value or if it doesn't exist in the old version,
 											// we remove it.
-											if( !AttributeExists(node2, helper.ValueAttributes[i]))
+											if( !AttributeExists(srcNode, helper.ValueAttributes[i]))
 											{
-												if( AttributeExists(node1, helper.ValueAttributes[i]) )
+												if( AttributeExists(destNode, helper.ValueAttributes[i]) )
 												{
-													RemoveAttribute(node1, 
+													RemoveAttribute(destNode, 
 														helper.ValueAttributes[i]);
 												}
 											}
 											else
 											{
-												string s = XmlUtil.GetAttributeValue(node2, helper.ValueAttributes[i]);
-												SetAttribute(node1, helper.ValueAttributes[i], s);
+												string s = XmlUtil.GetAttributeValue(srcNode, helper.ValueAttributes[i]);
+												SetAttribute(destNode, helper.ValueAttributes[i], s);
 											}
 										}
 									}
@@ -726,12 +726,12 @@ namespace Se.AlteTec.Xml
 						// A unique element that already exists by name but did not match is
 						// skipped, and the remaining siblings are merged.
 						if( helper.IsUniqueElementInParent && 
-							SelectMatchingNodes(dest, node2).Count > 0)
+							SelectMatchingNodes(dest, srcNode).Count > 0)
 						{
 							continue;
 						}
 						// Merge-control attributes are never copied into the destination.
-						CloneNode(dest, node2, true,
+						CloneNode(dest, srcNode, true,
 							MergeNodeHelper.SystemAttributeNames,
 							helper.ElementInsertPosition);
 					}

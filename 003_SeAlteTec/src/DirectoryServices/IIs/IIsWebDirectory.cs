@@ -44,9 +44,7 @@ namespace Se.AlteTec.DirectoryServices.IIs
             dEntry.CommitChanges();
             // The entry is committed before wrapping, so the new directory already exists on the
             // server when callers set its properties.
-            IIsWebDirectory newFolder = new IIsWebDirectory(dEntry);
-
-            return newFolder;
+            return new IIsWebDirectory(dEntry);
         }
 	}
 }

@@ -49,9 +49,8 @@ namespace Se.AlteTec.DirectoryServices.IIs
 					if (pvColl != null && pvColl.Value != null)
 						return pvColl.Value.ToString();
 				}
-				catch(Exception e)
+				catch(Exception)
 				{
-					string s = e.Message;
 				}
 				// Falls back to a bracketed label with the entry name when the property is
 				// missing, null or unreadable, so display code never gets null.
@@ -313,9 +312,8 @@ namespace Se.AlteTec.DirectoryServices.IIs
 						deVirtualDir = new DirectoryEntry(currentPath);
 						deVirtualDir.RefreshCache();
 					}
-					catch(Exception e)
+					catch(Exception)
 					{
-						string s = e.Message;
 						deVirtualDir = null;
 					}
 					if (deVirtualDir == null)
@@ -339,9 +337,8 @@ namespace Se.AlteTec.DirectoryServices.IIs
 					newFolder = (IIsWebFolder) IIsDirectoryEntry.GetIIsDirectoryEntry(deVirtualDir, typeof(IIsWebFolder));
 				}
 			}
-			catch(Exception e)
+			catch(Exception)
 			{
-				string s = e.Message;
 			}
 			if (newFolder == null)
 			{
@@ -464,7 +461,7 @@ namespace Se.AlteTec.DirectoryServices.IIs
 			IIsWebServer webServer = new IIsWebServer(webEntry);
 			IIsWebVirtualDir rootVirtual = IIsWebVirtualDir.Create(webEntry, "ROOT", rootFolderPath);
 			rootVirtual.CreateApplication(ApplicationRunningMode.InProcess);
-			rootVirtual.AppIsolated = 2;
+			rootVirtual.AppIsolated = (int) ApplicationRunningMode.Pooled;
 			rootVirtual.AuthFlags = 5;
 			rootVirtual.DirBrowseFlags = 1073741886;
 			// 513 = 1+512 = Read+ScriptSourceAccess
