@@ -1051,9 +1051,9 @@ namespace Installation
 					
 					try
 					{
-						foreach(InstallationBaseClass class1 in InstallationClasses)
+						foreach(InstallationBaseClass installationClass in InstallationClasses)
 						{
-							class1.ValidateSelectedWebServer(selectedWebServer, selectedWebFolder);
+							installationClass.ValidateSelectedWebServer(selectedWebServer, selectedWebFolder);
 						}
 
 					}
@@ -1081,9 +1081,9 @@ namespace Installation
 						throw new ErrorMessageException("Error loading web.config", MessageBoxIcon.Information, exc);
 					}
 
-					foreach(InstallationBaseClass class1 in InstallationClasses)
+					foreach(InstallationBaseClass installationClass in InstallationClasses)
 					{
-						class1.WebConfigurationUtil = this.WebConfigurationUtil;
+						installationClass.WebConfigurationUtil = this.WebConfigurationUtil;
 					}
 
 					//Perform optional steps and start loading info
@@ -1184,8 +1184,8 @@ namespace Installation
 							return false;
 						}
 
-						bool bl = MicrosoftSqlServerUtil.DatabaseExists(SQLServerTextBox.Text, DatabaseComboBox.Text, UseWindowsAuthentication?LoginName:selectedSQLUsername, selectedSQLPassword, UseWindowsAuthentication);
-						if(!bl)
+						bool databaseExists = MicrosoftSqlServerUtil.DatabaseExists(SQLServerTextBox.Text, DatabaseComboBox.Text, UseWindowsAuthentication?LoginName:selectedSQLUsername, selectedSQLPassword, UseWindowsAuthentication);
+						if(!databaseExists)
 						{
 							if(MessageBox.Show("The database is not found, do you want to create it ?", "New database?", MessageBoxButtons.YesNo, MessageBoxIcon.Question)==DialogResult.Yes)
 							{
@@ -1278,9 +1278,9 @@ namespace Installation
 			// null on page 3, so the SelectedWebServer step always runs to the end.
 			if(BGWorker!=null && BGWorker.CancellationPending) return;
 
-			foreach(InstallationBaseClass class1 in InstallationClasses)
+			foreach(InstallationBaseClass installationClass in InstallationClasses)
 			{
-				class1.PerformInstallationStep(step);
+				installationClass.PerformInstallationStep(step);
 				if(BGWorker!=null && BGWorker.CancellationPending) return;
 			}
 		}
@@ -1303,11 +1303,11 @@ namespace Installation
 				//Get available IIS Servers
 				_servers = WebService.WebServers;
 
-				foreach(InstallationBaseClass class1 in InstallationClasses)
+				foreach(InstallationBaseClass installationClass in InstallationClasses)
 				{
 					try
 					{
-						_servers = class1.FilterWebServers(_servers);
+						_servers = installationClass.FilterWebServers(_servers);
 					}
 					catch{}
 				}
@@ -1327,17 +1327,16 @@ namespace Installation
 					EPiServerVirtualComboBox.DisplayMember = "Name";
 
 					IIsWebFolder[] folders = server.RootVirtualDir.WebFolders;
-					foreach(InstallationBaseClass class1 in InstallationClasses)
+					foreach(InstallationBaseClass installationClass in InstallationClasses)
 					{
-						folders = class1.FilterWebFolders(folders);
+						folders = installationClass.FilterWebFolders(folders);
 					}
 
-					ArrayList itemArayList = NameObjectItem.CreateArrayList(folders, "Name");
+					ArrayList itemArrayList = NameObjectItem.CreateArrayList(folders, "Name");
 					// A blank first entry with a null value means "install into the site root".
 					// Page 3 then keeps RootVirtualDir.
-					NameObjectItem noi = new NameObjectItem("", null);
-					itemArayList.Insert(0, noi);
-					EPiServerVirtualComboBox.DataSource = itemArayList;
+					itemArrayList.Insert(0, new NameObjectItem("", null));
+					EPiServerVirtualComboBox.DataSource = itemArrayList;
 				} 
 			} 
 			catch
@@ -1467,11 +1466,11 @@ namespace Installation
 
 			InstallationClasses = new InstallationBaseClassList();
 			InstallationBaseClass instance;
-			foreach(global::Installation.Configuration.InstallerClass class1 in InstallationConfiguration.InstallerClasses)
+			foreach(global::Installation.Configuration.InstallerClass installerClass in InstallationConfiguration.InstallerClasses)
 			{
 				try
 				{
-					instance = class1.CreateInstance();
+					instance = installerClass.CreateInstance();
 					instance.InstallationConfiguration = InstallationConfiguration;
 					InstallationClasses.Add(instance);
 

@@ -325,9 +325,8 @@ namespace Installation.Configuration
 					}
 				}
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-                string fel = ex.Message;
                 throw;
 			}
 		}
@@ -397,8 +396,7 @@ namespace Installation.Configuration
 				throw new ApplicationException("Wrong type: " + typeName + " from assembly " + a.FullName + " is not inherited from Se.AlteTec.Installation.InstallationBaseClass");									
 			}
 
-			InstallationBaseClass installer = (InstallationBaseClass)o;
-			return installer;
+			return (InstallationBaseClass)o;
 		}
 	}
 	
